@@ -1,0 +1,10 @@
+namespace InterfaceLib
+{
+    /// <summary>
+    /// One-time setup hook.
+    /// </summary>
+    public interface IModule
+    {
+       void Initialize();
+    }
+}

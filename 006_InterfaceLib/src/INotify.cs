@@ -1,0 +1,10 @@
+namespace InterfaceLib
+{
+    /// <summary>
+    /// Signals that state has changed.
+    /// </summary>
+    public interface INotify
+    {
+        void NotifyChanged();
+    }
+}

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using InterfaceLib;
+using System.Windows;
+using RibbonControlsLibrary;
+
+namespace CANLib
+{
+    /// <summary>
+    /// 地暖开关控制命令封装
+    /// </summary>
+    public class FloorHeaterPowerCtrlCmd : CANDeCommand
+    {
+        #region 属性
+        // 具有字段值的IDU的设备信息
+        protected Dictionary<Device, IDeviceGroupCallback> _idusInfo;
+        // 命令对应的数据索引(长度与协议相关)，用实际值表示
+        protected readonly int _dataIndex = 0x1C01;
+        #endregion
+        #region 方法
+
+        #region 构造函数
+        public FloorHeaterPowerCtrlCmd(Dictionary<Device, IDeviceGroupCallback> idusInfo, 
+            IDeCommandCallback deCmdCallback)
+            : base(deCmdCallback)
+        {
+            _idusInfo = idusInfo;
+        }
+        #endregion
+
+        #region 命令设置表头的信息获取
+
+        /// <summary>
+        /// 获取初始显示的当前值
+        /// （此处给出设置之前的设置值）
+        /// </summary>
+        /// <returns>子类中给出所对应的参数值</returns>
+        protected override string GetInitDispValue(IDeviceGroupCallback iDevGroupCallbackTmp)
+        {
+            return "";
+        }
+
+        /// <summary>
+        /// 获取对应的下拉框的选项设置
+        /// </summary>
+        /// <param name="protMeta">协议元数据</param>
+        /// <returns>重载实现，给出某个文件作为下拉框的选项列表资源</returns>
+        protected override Dictionary<int, string> GetOptions(ProtocolMeta protMeta)
+        {
+            return new Dictionary<int, string>
+            {
+                {0, CAN.DevCmdCallback.FindResource("Off") as string},
+                {1, CAN.DevCmdCallback.FindResource("On") as string},
+            };
+        }
+        protected override string GetDlgCaption()
+        {
+            return CAN.DevCmdCallback.FindResource("FloorHeaterPowerSetting") as string;
+        }
+        #endregion
+
+        #region 设置命令消息的生成和处理方法
+
+        /// <summary>
+        /// 命令设置方法的响应处理过程，仅负责命令功能解释和拆分
+        /// 当sel == -1 时表示取消当前的设置
+        /// 否则表示设置对应的值
+        /// </summary>
+        /// <param name="sel">对话框下拉列表中的选择值</param>
+        protected override void OnSettingHandlerInternal(int sel)
+        {
+            foreach (var item in _idusInfo)
+            {
+                if (sel == 0)
+                {
+                    // 关
+                    CANDeE5CmdProcessor.CreateBoolFrame(item.Value, item.Key.DevInfo.IpAddress, 0x6F, false, 33);
+                }
+                else
+                {
+                    // 开
+                    CANDeE5CmdProcessor.CreateBoolFrame(item.Value, item.Key.DevInfo.IpAddress, 0x6F, true, 33);
+                }
+            }
+        }
+        #endregion
+
+        #endregion
+    }
+}
