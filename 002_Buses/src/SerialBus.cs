@@ -47,7 +47,7 @@ namespace Buses
 
 		private INotify _iNotify = null;
 		private static int _bufferSize = 4096;
-		private static SerialPort			_comPort	= new SerialPort();
+		public static SerialPort			_comPort	= new SerialPort();
 		private static bool					_isContinuing = false;
 		private static SendInfo				_sendInfo	= new SendInfo();
 		private		   RecvInfo				_recvInfo	= new RecvInfo();

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using InterfaceLib;
+using Buses;
 
 namespace P7ELib
 {

@@ -81,9 +81,9 @@ namespace P7ELib
             try
             {
                 // The send is skipped when the port is closed, and write errors are ignored.
-                if (InterfaceLib.SerialBus._comPort.IsOpen)
+                if (Buses.SerialBus._comPort.IsOpen)
                 {
-                    InterfaceLib.SerialBus._comPort.Write(sendBuf, 0, sendBuf.Length);
+                    Buses.SerialBus._comPort.Write(sendBuf, 0, sendBuf.Length);
                 }
             }
             catch

@@ -91,9 +91,9 @@ namespace P7ELib
             try
             {
                 // No send happens on a closed port, and exceptions are swallowed.
-                if (InterfaceLib.SerialBus._comPort.IsOpen)
+                if (Buses.SerialBus._comPort.IsOpen)
                 {
-                    InterfaceLib.SerialBus._comPort.Write(sendBuf, 0, sendBuf.Length);
+                    Buses.SerialBus._comPort.Write(sendBuf, 0, sendBuf.Length);
                 }
             }
             catch

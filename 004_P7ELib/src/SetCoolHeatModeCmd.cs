@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 
 using InterfaceLib;
+using Buses;
 
 namespace P7ELib
 {

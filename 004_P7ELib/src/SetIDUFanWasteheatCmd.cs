@@ -77,9 +77,9 @@ namespace P7ELib {
             // Send failures are swallowed and a closed port sends nothing, so the caller gets no
             // sign that the frame was lost.
             try {
-                if (InterfaceLib.SerialBus._comPort.IsOpen)
+                if (Buses.SerialBus._comPort.IsOpen)
                 {
-                    InterfaceLib.SerialBus._comPort.Write(bytes, 0, bytes.Length);
+                    Buses.SerialBus._comPort.Write(bytes, 0, bytes.Length);
                 }
             }
             catch

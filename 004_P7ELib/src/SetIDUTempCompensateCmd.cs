@@ -68,9 +68,9 @@ namespace P7ELib {
 
             // Errors from the port are ignored and nothing is sent while it is closed.
             try {
-                if (InterfaceLib.SerialBus._comPort.IsOpen)
+                if (Buses.SerialBus._comPort.IsOpen)
                 {
-                    InterfaceLib.SerialBus._comPort.Write(bytes, 0, bytes.Length);
+                    Buses.SerialBus._comPort.Write(bytes, 0, bytes.Length);
                 }
             }
             catch

@@ -74,9 +74,9 @@ namespace P7ELib {
 
             // A closed port or a write exception leaves the frame unsent without any report.
             try {
-                if (InterfaceLib.SerialBus._comPort.IsOpen)
+                if (Buses.SerialBus._comPort.IsOpen)
                 {
-                    InterfaceLib.SerialBus._comPort.Write(bytes, 0, bytes.Length);
+                    Buses.SerialBus._comPort.Write(bytes, 0, bytes.Length);
                 }
             }
             catch

@@ -73,9 +73,9 @@ namespace P7ELib {
 
             // Write errors are discarded and nothing is sent while the port is closed.
             try {
-                if (InterfaceLib.SerialBus._comPort.IsOpen)
+                if (Buses.SerialBus._comPort.IsOpen)
                 {
-                    InterfaceLib.SerialBus._comPort.Write(bytes, 0, bytes.Length);
+                    Buses.SerialBus._comPort.Write(bytes, 0, bytes.Length);
                 }
             }
             catch

@@ -73,9 +73,9 @@ namespace P7ELib {
 
             // A failed write or a closed port is not reported to the caller.
             try {
-                if (InterfaceLib.SerialBus._comPort.IsOpen)
+                if (Buses.SerialBus._comPort.IsOpen)
                 {
-                    InterfaceLib.SerialBus._comPort.Write(bytes, 0, bytes.Length);
+                    Buses.SerialBus._comPort.Write(bytes, 0, bytes.Length);
                 }
             }
             catch

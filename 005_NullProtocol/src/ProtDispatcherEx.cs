@@ -142,7 +142,7 @@ namespace NullProtocol
         private void TryReadCanFrame(CompDispInfo compDispInfo, ByteBuffer bytebuf, DispInfo.FrameFunction frameFunc)
         {
             byte[] framedData = null;
-            var result = frameFunc(bytebuf, PCan.CanFrameMinLength, ref framedData);
+            var result = frameFunc(bytebuf, PCan.CanFrameMinLength, out framedData);
             switch (result)
             {
                 case 0:
