@@ -937,13 +937,13 @@ namespace WpfPelriDex
 
             {
                 List<UnitCurves> list = new List<UnitCurves>();
-                UnitCurves uc;
+                UnitCurves uc = new();
 
                 uc.Name = "ODU";
                 uc.UnitItems = new List<int>() { 1, 3, 5, 8, 10 };
                 uc.CurveItems = new List<string>() { "EXV", "OutletTemp", "InletTemp", "Freq" };
 
-                UnitCurves idu;
+                UnitCurves idu = new();
                 idu.Name = "IDU";
                 idu.UnitItems = new List<int>() { 0, 2, 3, 5 };
                 idu.CurveItems = new List<string>() { "EnvTemp", "SettedTemp", "InletTemp" };
@@ -1095,6 +1095,7 @@ namespace WpfPelriDex
                     // Button names b_NNNN map to legend text blocks t_NNNN with the same number.
                     string tbname = btn.Name.Replace('b', 't');
                     _contentTextBlocks[tbname].Background = btn.Background;
+                    GetUnitTextBlock(btn.Name).Text = unit;
 
                     return true;
 

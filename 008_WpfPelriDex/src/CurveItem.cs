@@ -1,0 +1,9 @@
+namespace WpfPelriDex
+{
+    /// <summary>
+    /// An entry of the curve lists that CurveSelectionDlg keeps.
+    /// </summary>
+    public class CurveItem
+    {
+    }
+}

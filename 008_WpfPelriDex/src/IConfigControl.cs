@@ -1,0 +1,9 @@
+namespace WpfPelriDex
+{
+    /// <summary>
+    /// Implemented by CurvesControl; no member is called through it.
+    /// </summary>
+    public interface IConfigControl
+    {
+    }
+}
