@@ -26,6 +26,14 @@ namespace InterfaceLib
         private static readonly byte _deviceDataType16 = 0x10;//室外负载
         private static readonly byte _deviceDataType17 = 0x11;//除湿模块类型
         private static readonly byte _deviceDataType18 = 0x12;//节能模块
+        private static readonly byte _deviceDataType1C = 0x1C;//water heater switches (0x1C00 power)
+        private static readonly byte _deviceDataType30 = 0x1E;//type 30: project number collision flag (7702 = 0x1E16)
+        private static readonly byte _deviceDataType3F = 0x3F;//fresh air fan switches (0x3F00 power)
+
+        /// <summary>
+        /// Data bytes of a full device data frame: the position byte and 6 value bytes.
+        /// </summary>
+        public const int DeviceDataMaxLength = 7;
 
         /*数据类型按Bit位取值*/
         private static readonly HashSet<byte> _bitsDT = new HashSet<byte>
@@ -113,6 +121,21 @@ namespace InterfaceLib
         public static byte DeviceDataType18
         {
             get { return _deviceDataType18; }
+        }
+
+        public static byte DeviceDataType1C
+        {
+            get { return _deviceDataType1C; }
+        }
+
+        public static byte DeviceDataType30
+        {
+            get { return _deviceDataType30; }
+        }
+
+        public static byte DeviceDataType3F
+        {
+            get { return _deviceDataType3F; }
         }
 
         public static HashSet<byte> BitsDT

@@ -7,6 +7,11 @@ namespace InterfaceLib
     {
         static Dictionary<string, UserControl> _ipDevTextUIs = new Dictionary<string, UserControl>();
 
+        /// <summary>
+        /// Set by the program when the debug page opens for a cooling-only unit.
+        /// </summary>
+        public static bool _iscold;
+
         public static void AddPageContent(string systemId, UserControl uiInfo)
         {
             _ipDevTextUIs.Add(systemId, uiInfo);

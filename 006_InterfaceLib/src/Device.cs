@@ -8,6 +8,11 @@ namespace InterfaceLib
 {
     public class Device : INotifyPropertyChanged
     {
+        /// <summary>
+        /// CAN1 addresses of a group run below this: ODUs from 8, IDUs 32 to 111.
+        /// </summary>
+        public const int MaxCountPerGroup = 112;
+
         private DeviceMeta _deviceMeta;
        
         private DeviceInfo _devInfo;

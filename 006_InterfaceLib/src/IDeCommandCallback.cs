@@ -44,5 +44,9 @@ namespace InterfaceLib
 
         void UpdateCurrentSampleTime(DateTime currSampleTime);
 
+        void SendCmd(int groupAddr, int devAddr, byte[] data);
+
+        bool IsGMV6();
+
     }
 }

@@ -10,7 +10,13 @@ namespace InterfaceLib
     {
         Debugging,
         Success,
-        Failure
+        Failure,
+        // Names the CAN debug steps use for the same three states; WaitingForProcess marks a step
+        // just started, before the device reports its state.
+        DSS_RUNNING = Debugging,
+        DSS_SUCCESS = Success,
+        DSS_ERROR = Failure,
+        WaitingForProcess
     }
 
     public interface IDebugStep

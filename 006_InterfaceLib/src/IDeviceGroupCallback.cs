@@ -15,7 +15,16 @@ namespace InterfaceLib
         UDU,
         HHW,
         FHW,
-        None
+        None,
+        // Categories the CAN protocol plugin (CANLib) tells apart.
+        ODU,
+        IDU,
+        System,
+        ODU_CTL,
+        IDU_CTL_BROADCAST,
+        IDUODU,
+        DevGroupCatCAN1,
+        DCAT_RoomCtlr
     }
 
     /// <summary>

@@ -53,7 +53,7 @@ namespace CANLib
             _singleBytesData[_checksumPos] =  ProtUtil.CalXORChecksumMatch(_singleBytesData, 2, 9);
             iDevGroupCallback.OutputCmd(_singleBytesData.ToArray());
         }
-        public static void CreateWordFrame(IDeviceGroupCallback iDevGroupCallback, byte can1Addr, byte dt, UInt16 ctrlData, byte beginPos)
+        public static void CreateWordFrame(IDeviceGroupCallback iDevGroupCallback, byte can1Addr, byte dt, UInt16 ctrlData, byte beginPos = 0x00)
         {
             // BitConverter uses host byte order, so on little-endian hosts 0x1234 goes out as 0x34
             // then 0x12.

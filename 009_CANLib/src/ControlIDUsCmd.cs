@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using InterfaceLib;
-using SerialBus;
+using Buses;
 
 namespace CANLib
 {

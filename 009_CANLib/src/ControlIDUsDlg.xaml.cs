@@ -641,7 +641,7 @@ namespace CANLib
             waterTankPowerCtrlCmd.Owner = _hostCmd.Owner;
             waterTankPowerCtrlCmd.SetValue(WaterTankPowerBtn);
             m_controlList.Add(WaterTankPowerBtn);
-            var setTempCtrlCmd = new WTCtrlCmd_SetTem(SelWTGroups, _iDeCmdCallback);
+            var setTempCtrlCmd = new IDUTempSettingCtrlCmd(SelWTGroups, _iDeCmdCallback);
             setTempCtrlCmd.Owner = _hostCmd.Owner;
             setTempCtrlCmd.SetValue(TemperatureSettingBtn_WT);
             m_controlList.Add(TemperatureSettingBtn_WT);
@@ -663,7 +663,7 @@ namespace CANLib
             lifeHotWaterModeCtrlCmdHWP.Owner = _hostCmd.Owner;
             lifeHotWaterModeCtrlCmdHWP.SetValue(LifeHotWaterModeBtn_HWP);
             m_controlList.Add(LifeHotWaterModeBtn_HWP);
-            var setTempCtrlCmdHWP = new WTCtrlCmd_SetTem(SelHWPGroups, _iDeCmdCallback);
+            var setTempCtrlCmdHWP = new IDUTempSettingCtrlCmd(SelHWPGroups, _iDeCmdCallback);
             setTempCtrlCmdHWP.Owner = _hostCmd.Owner;
             setTempCtrlCmdHWP.SetValue(WTSetTempBtn);
             m_controlList.Add(WTSetTempBtn);
@@ -679,7 +679,7 @@ namespace CANLib
             floorHeaterWaterTempCtrlCmd.Owner = _hostCmd.Owner;
             floorHeaterWaterTempCtrlCmd.SetValue(FloorHeaterWaterTempBtn);
             m_controlList.Add(FloorHeaterWaterTempBtn);
-            var acPowerCtrlCmd = new ACPowerCtrlCmd(SelHWPGroups, _iDeCmdCallback);
+            var acPowerCtrlCmd = new IDUPowerCtrlCmd(SelHWPGroups, _iDeCmdCallback);
             acPowerCtrlCmd.Owner = _hostCmd.Owner;
             acPowerCtrlCmd.SetValue(OnoffStatusBtn);
             m_controlList.Add(OnoffStatusBtn);
@@ -687,7 +687,7 @@ namespace CANLib
             acWaterTempCtrlCmd.Owner = _hostCmd.Owner;
             acWaterTempCtrlCmd.SetValue(ACWaterTempBtn);
             m_controlList.Add(ACWaterTempBtn);
-            var acRunningmodeCtrlCmd = new ACRunningmodeCtrlCmd(SelHWPGroups, _iDeCmdCallback);
+            var acRunningmodeCtrlCmd = new IDURunningModeSettingCtrlCmd(SelHWPGroups, _iDeCmdCallback);
             acRunningmodeCtrlCmd.Owner = _hostCmd.Owner;
             acRunningmodeCtrlCmd.SetValue(ACRunningmodeBtn);
             m_controlList.Add(ACRunningmodeBtn);

@@ -59,7 +59,7 @@ namespace CANLib
             // The shared item dictionary is cleared on every info command, including the click
             // that closes the popup, so items from one step never mix with another's.
             _debugInfoItems.Clear();
-            Microsoft.Windows.Controls.Ribbon.RibbonButton button = e.OriginalSource as Microsoft.Windows.Controls.Ribbon.RibbonButton;
+            System.Windows.Controls.Ribbon.RibbonButton button = e.OriginalSource as System.Windows.Controls.Ribbon.RibbonButton;
             if (button != null)
             {
                 DebugStepUI ui = button.Tag as DebugStepUI;
@@ -699,6 +699,14 @@ namespace CANLib
         public void SetProccessBarValue(int val)
         {
             this._ui.SetProccessBarValue(val);   
+        }
+
+        /// <summary>
+        /// The info lines of this step's sampled data.
+        /// </summary>
+        public List<string> Summary()
+        {
+            return this.SampleDataInfo.Select(item => item.LasDesc).ToList();
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CAN;
+using static CANLib.CAN;
 using InterfaceLib;
 using System.Windows;
 using System.Windows.Media;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CAN;
+using static CANLib.CAN;
 using InterfaceLib;
 
 namespace CANLib

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using InterfaceLib;
 using System.Windows;
-using RibbonControlsLibrary;
+using System.Windows.Controls.Ribbon;
 
 namespace CANLib
 {

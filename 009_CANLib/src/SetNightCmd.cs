@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using InterfaceLib;
 using System.Windows;
-using RibbonControlsLibrary;
+using System.Windows.Controls.Ribbon;
 
 namespace CANLib
 {
