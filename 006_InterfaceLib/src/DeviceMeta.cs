@@ -104,6 +104,11 @@ namespace InterfaceLib
             set { _devSummaryInfo = value; }
         }
 
+        /// <summary>
+        /// 颠倒显示的开关量: bool parameters whose false state is the alarm
+        /// </summary>
+        public HashSet<int> DispInvertedBoolParams { get; } = new HashSet<int>();
+
         public List<UnitDatabaseTableMeta> TableMetas
         {
             get { return _tableMetas; }

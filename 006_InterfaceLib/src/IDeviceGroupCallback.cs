@@ -24,7 +24,12 @@ namespace InterfaceLib
         IDU_CTL_BROADCAST,
         IDUODU,
         DevGroupCatCAN1,
-        DCAT_RoomCtlr
+        DCAT_RoomCtlr,
+        // Unit series of the P7E protocol (P7EProtHelper: 7E01 ... 7E04).
+        P7E01,
+        P7E02,
+        P7E03,
+        P7E04
     }
 
     /// <summary>

@@ -6,5 +6,7 @@ namespace InterfaceLib
     public interface IJConverter
     {
        double Justify(double preVal, bool hasPlus);
+
+       double Justify(double preVal);
     }
 }

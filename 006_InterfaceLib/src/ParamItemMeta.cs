@@ -79,6 +79,11 @@ namespace InterfaceLib
         /// </summary>
         public byte Index { get; set; }
         /// <summary>
+        /// 匿名数据项的起止序号
+        /// </summary>
+        public byte BeginIndex { get; set; }
+        public byte EndIndex { get; set; }
+        /// <summary>
         /// DB参考名称
         /// </summary>
         public string RefrenceName { get; set; }
@@ -175,6 +180,13 @@ namespace InterfaceLib
                 return RefrenceValueFields[paramValueIndex];
             }
             return RefrenceName;
+        }
+        /// <summary>
+        /// 获取布尔参数的显示内容: the text of the bit (low byte of the index modulo 8) for val
+        /// </summary>
+        public string GetBoolDispContent(ushort index, bool val)
+        {
+            return BoolDispContents[(index & 0xff) % 8][val ? 1 : 0];
         }
         /// <summary>
         /// 获取参数值的显示内容

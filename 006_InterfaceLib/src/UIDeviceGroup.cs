@@ -72,6 +72,17 @@ namespace InterfaceLib
             DeviceGroup.ClockUpdated += _updateClock;
         }
 
+        /// <summary>
+        /// The group's commands go out through iSend (the program's communication manager).
+        /// </summary>
+        public UIDeviceGroup(RawDeviceGroup rawDG, ISend iSend)
+            : this(rawDG)
+        {
+            _iSend = iSend;
+        }
+
+        private ISend _iSend;
+
         #region IDeviceGroupCallback Members
 
         public double GetParamDValue(int index)
@@ -96,12 +107,15 @@ namespace InterfaceLib
 
         public void OutputCmd(byte[] cmdData)
         {
-            
+            _iSend.Send(cmdData);
         }
 
+        /// <summary>
+        /// The frame already carries the device address.
+        /// </summary>
         public void OutputCmdEx(int devAddr, byte[] cmdData)
         {
-            
+            _iSend.Send(cmdData);
         }
 
         #endregion

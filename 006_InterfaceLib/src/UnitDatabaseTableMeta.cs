@@ -58,6 +58,14 @@ namespace InterfaceLib
         }
 
         /// <summary>
+        /// The CAN loader also hands in the session's guid; the table has no use for it.
+        /// </summary>
+        public UnitDatabaseTableMeta(ProtocolMeta protMeta, string guid, string language)
+            : this(protMeta, language)
+        {
+        }
+
+        /// <summary>
         /// Builds the CREATE TABLE text and the matching INSERT in one pass so the table columns
         /// and the insert parameters stay in the same order. Returns empty and sets HasError when
         /// there are no columns, a parameter has no item meta, or its label name is empty.

@@ -224,6 +224,11 @@ namespace CentralACDebugger
         }
 
         /// <summary>
+        /// 机型系列
+        /// </summary>
+        public static int MachineStyleId { get; set; }
+
+        /// <summary>
         /// 语言标志
         /// </summary>
         public static string LanguageId { get; set; }

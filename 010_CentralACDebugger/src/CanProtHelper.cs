@@ -402,10 +402,12 @@ namespace CentralACDebugger
                         devMeta.DeviceGroupCat = DevGroupCat.ModbusGW;
                         break;
                     case "IO":
-                        devMeta.DeviceGroupCat = DevGroupCat.IO;
+                        devMeta.DeviceGroupCat = DevGroupCat.IOController;
                         break;
                     default:
-                        devMeta.DeviceGroupCat = DevGroupCat.Unknown;
+                        // The other categories (ODU, IDU, System ...) are read by their names.
+                        DevGroupCat namedCat;
+                        devMeta.DeviceGroupCat = Enum.TryParse(devCat, out namedCat) ? namedCat : DevGroupCat.None;
                         break;
                 }                
             }

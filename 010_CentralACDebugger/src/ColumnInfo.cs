@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Contorls;
 using System.Windows.Controls;
 using InterfaceLib;
 

@@ -41,6 +41,6 @@ namespace CentralACDebugger
             this._refType = refType;
         }
 
-        protected RefrigerantType _refType = RefrigerantType.AUT_R22;
+        protected RefrigerantType _refType = RefrigerantType.R22;
     }
 }

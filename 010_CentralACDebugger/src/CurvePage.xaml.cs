@@ -7,6 +7,7 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using WpfPelriDex;
+using InterfaceLib;
 
 namespace CentralACDebugger
 {
@@ -190,12 +191,11 @@ namespace CentralACDebugger
             
         }
 
-        public void Init( )
+        public void Init( Devices deviceSet )
         {
-            // This needs the main window to be an MWindow that already has its DeviceSet, so it
-            // must run after the window is created.
+            // Each main window hands its own devices.
             this.CurvePane.SetICurveTransform( new CurvesTransformer(
-                ( App.Current.MainWindow as MWindow ).DeviceSet ) );
+                deviceSet ) );
         }
         #endregion
 

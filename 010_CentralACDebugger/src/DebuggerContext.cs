@@ -22,8 +22,9 @@ namespace CentralACDebugger
 	public enum MonitorStatus
 	{
 		None,
-		Monitoring,
-		Playbacking
+		Monitor,
+		Replay,
+		ConnectUI
 	}
 
 	public class DebuggerContext : INotifyPropertyChanged

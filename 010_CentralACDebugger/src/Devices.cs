@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows;
-using System.Windows.Contorls;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using InterfaceLib;
@@ -85,7 +84,7 @@ namespace CentralACDebugger
                     };
                     switch (dev.DevMeta.DeviceGroupCat)
                     {
-                        case DevGroupCat.MinSystem:
+                        case DevGroupCat.System:
                             // Node 127 is shown as system 1 instead of 128; every other node shows
                             // as index plus one, so node 0 is "System:1" and node 127 also ends up
                             // as "System:1".
@@ -94,13 +93,13 @@ namespace CentralACDebugger
                             else
                                 rDG.Name = AppDictionary.Items["System"] + ":" + (nodeIndex + 1).ToString();
                             break;
-                        case DevGroupCat.BacGw:
+                        case DevGroupCat.BACNetGW:
                             rDG.Name = AppDictionary.Items["BACNetGW"] + ":" + (nodeIndex).ToString();
                             break;
                         case DevGroupCat.IOController:
                             rDG.Name = AppDictionary.Items["IOController"] + ":" + (nodeIndex).ToString();
                             break;
-                        case DevGroupCat.ModbusGw:
+                        case DevGroupCat.ModbusGW:
                             rDG.Name = AppDictionary.Items["ModbusGW"] + ":" + (nodeIndex).ToString();
                             break;
 
@@ -120,7 +119,7 @@ namespace CentralACDebugger
                     // the same index is ignored here, though the UI copy is still overwritten.
                     _ipDevices[nodeIndex].DeviceSet.TryAdd(internalIndex, dev);
                     // New device info is recorded only when the monitoring state is None.
-                    if (App.DbgContext.IsMonitoring == DateState.None)
+                    if (App.DbgContext.IsMonitoring == MonitorStatus.None)
                     {
                         DatabaseAidTableHelper.AddDevInfo(new NewDeviceInfo()
                                                                  {
@@ -206,7 +205,7 @@ namespace CentralACDebugger
                 App.DbgContext.IsAddingDev = true;
                 if (!DevTreePaneInfo.DeviceTreeData.ContainsKey(nodeIndex))
                 {
-                    uiDG = new UIDeviceGroup(rDG, (System.Windows.Application.Current.MainWindow as MWindow).CommMgr);
+                    uiDG = new UIDeviceGroup(rDG, (System.Windows.Application.Current.MainWindow as MWindow)?.CommMgr ?? (System.Windows.Application.Current.MainWindow as P7EMWindow).CommMgr);
                     DevTreePaneInfo.DeviceTreeData.Add(nodeIndex, uiDG);
                 }
 

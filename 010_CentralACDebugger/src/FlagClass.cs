@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UIShared;
 using WpfPelriDex;
 using System.Net;
 

@@ -134,7 +134,7 @@ namespace CentralACDebugger
                             {
                                 // The value is recomputed because a different unit changes the
                                 // displayed number, not only the label.
-                                _textUIItemData[subAreaSel1DevAddr].Item2[(int)item.ParamIndex].Value = _devices[subAreaSel1DevAddr].GetParamDispValue(item.ParamIndex);
+                                _textUIItemData[subAreaSel1DevAddr].Item2[(int)item.ParamIndex].Value = _devices[subAreaSel1DevAddr].GetParamDispValue((ushort)item.ParamIndex);
                             }
                         }
                     }
@@ -151,7 +151,7 @@ namespace CentralACDebugger
 
                             if (_devices.ContainsKey(subAreaSel2DevAddr))
                             {
-                                _textUIItemData[subAreaSel2DevAddr].Item2[(int)item.ParamIndex].Value = _devices[subAreaSel2DevAddr].GetParamDispValue(item.ParamIndex);
+                                _textUIItemData[subAreaSel2DevAddr].Item2[(int)item.ParamIndex].Value = _devices[subAreaSel2DevAddr].GetParamDispValue((ushort)item.ParamIndex);
                             }
                         }
                     }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Contorls;
 using System.Windows.Controls;
 using InterfaceLib;
 using System.Text;

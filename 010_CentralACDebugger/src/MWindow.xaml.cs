@@ -13,7 +13,7 @@ using System.Linq;
 using NullProtocol;
 using System.Threading;
 using RegisterTool;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.Data.OleDb;
 using System.Timers;
 using System.Text;
@@ -166,7 +166,7 @@ namespace CentralACDebugger
             }
 
             AppDebugInfoHelper.WriteLine("Init MainWindow successful");
-           _curvePage.Init();
+           _curvePage.Init(_devices);
         }
 
         void _totalRunningTimeTimer_Tick(object sender, EventArgs e)
@@ -1246,7 +1246,7 @@ namespace CentralACDebugger
             // Reselecting the unit already shown in the summary for the same group does nothing.
             if ((IDeviceGroupCallback)_dispDevGroup == (IDeviceGroupCallback)App.DbgContext.CurrentDeviceGroup)
             {
-                if (_devSummaryPane.DispDevice == (IDevice)dev)
+                if (_devSummaryPane.DispDevice == (Device)dev)
                 {
                     return;
                 }
@@ -1716,6 +1716,11 @@ namespace CentralACDebugger
             return false;
         }
 
+        public int StyleIDNum()
+        {
+            return AppConfig.MachineStyleId;
+        }
+
         #endregion
 
         #region IDeCommandCallback Members
@@ -1867,7 +1872,7 @@ namespace CentralACDebugger
 			        }
 
 			        RefrigerantType refrigerantType = win.R22CheckBox.IsChecked.Value ? 
-			            RefrigerantType.R22 : RefrigerantType.R410a;
+			            RefrigerantType.R22 : RefrigerantType.R410A;
 			        if (AppConfig.ConvertingInfo.GetRefrigerantType() != refrigerantType)
 			        {
 			            AppConfig.ConvertingInfo.SetRefrigerantType(refrigerantType);

@@ -20,5 +20,16 @@ namespace CentralACDebugger
         /// </summary>
         [DllImport("gdi32.dll")]
         public static extern ulong BitBlt(IntPtr hDestDC, Int32 x, Int32 y, Int32 nWidth, Int32 nHeight, IntPtr hSrcDC, Int32 xSrc, Int32 ySrc, Int32 dwRop);
+
+        /// <summary>
+        /// BitBlt raster operation codes (dwRop).
+        /// </summary>
+        public static class TernaryRasterOperations
+        {
+            /// <summary>
+            /// Copies the source rectangle directly to the destination.
+            /// </summary>
+            public const Int32 SRCCOPY = 0x00CC0020;
+        }
     }
 }

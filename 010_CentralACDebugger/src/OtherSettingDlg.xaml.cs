@@ -43,7 +43,7 @@ namespace CentralACDebugger
             }
 
             // Any refrigerant other than R410A selects R22 in the dialog.
-            if (AppConfig.ConvertingInfo.GetRefrigerantType() == RefrigerantType.RefrigerantTypeR410A)
+            if (AppConfig.ConvertingInfo.GetRefrigerantType() == RefrigerantType.R410A)
             {
                 R410ACheckBox.IsChecked = true;
             }

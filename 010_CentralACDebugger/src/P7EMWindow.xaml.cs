@@ -1,6 +1,6 @@
 using InterfaceLib;
 using Microsoft.Win32;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -955,6 +955,16 @@ namespace CentralACDebugger
         {
             return AppConfig.MachineStyleId;
         }
+
+        public void SendCmd(int groupAddr, int devAddr, byte[] data)
+        {
+            _communicationMgr.Send(data);
+        }
+
+        public bool IsGMV6()
+        {
+            return App.DbgContext.IsGMV6;
+        }
         public int LanguageIDNum()
         {
             // Returns 0 for the Chinese locale and 1 for every other language.
@@ -1058,7 +1068,7 @@ namespace CentralACDebugger
 
             InitOtherCmds();// Initialize some command for buttons
             AppDebugInfoHelper.WriteLine("Init MainWindow successful");
-            _curvePage.Init();
+            _curvePage.Init(_devices);
             Title = "LCAC Debugger";
         }
 

@@ -152,6 +152,54 @@ namespace CentralACDebugger
 
     /// <summary>
     /// 参数格式
+    /// 值减1000后除以10
+    /// </summary>
+    public class UInt16Minus1000Devide10Param : IRawDataCodec
+    {
+        private ParamItemMeta _itemMeta;
+        private IJConverter _converter;
+
+        public ParamItemMeta ItemMeta
+        {
+            get { return _itemMeta; }
+            set { _itemMeta = value; }
+        }
+
+        public IJConverter XConverter
+        {
+            get { return _converter; }
+            set { _converter = value; }
+        }
+
+        public UInt16Minus1000Devide10Param(ParamItemMeta paramItemMeta)
+        {
+            this.ItemMeta = paramItemMeta;
+        }
+        /// <summary>
+        /// Consumes 2 bytes: 1235 gives 23.5 and 900 gives -10.0.
+        /// </summary>
+        public int DeCode(BinaryReader reader, Device dev, ref int pos, DateTime sampleTime, IDataPeek peeker)
+        {
+            double d = ((double)(reader.ReadUInt16() - 1000)) / 10;
+
+            if (this.XConverter != null)
+            {
+                dev.AddDoubleValue(_itemMeta.DTNO, (byte)pos, this.XConverter.Justify(d, false), sampleTime);
+            }
+            else
+            {
+                dev.AddDoubleValue(_itemMeta.DTNO, (byte)pos, d, sampleTime);
+            }
+            pos += 2;
+            return 2;
+        }
+
+        public void EnCode(BinaryWriter writer, int data)
+        { }
+    }
+
+    /// <summary>
+    /// 参数格式
     /// 电表计数清零 除以3600
     /// </summary>
     public class UInt16Devide3600Param : IRawDataCodec

@@ -4,29 +4,22 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using RibbonControlsLibrary;
+using System.Windows.Controls.Ribbon;
 using System.ComponentModel;
-using RSFilter;
-using WPFPluginManager;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 
 using System.Net.Sockets;
 using System.Data.OleDb;
-using Database;
 using Microsoft.Office.Interop.Excel;
 
 
 using WpfPelriDex;
 using System.Data.Common;
 
-using WpfPelriDex.Charts;
 
-using RegisterIf;
 using System.Runtime.CompilerServices;
 using System.Xml.Schema;
-using UIShared;
-using TestPlatform.Configuration;
 
 namespace CentralACDebugger
 {

@@ -1,7 +1,6 @@
 using System;
 using InterfaceLib;
 using System.IO;
-using SerialBusLib;
 using System.Windows;
 
 namespace CentralACDebugger

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using CentralACDebugger.Properties;
 using InterfaceLib;
 using System.Data;
 using System.Diagnostics;
@@ -687,7 +686,7 @@ namespace CentralACDebugger
                 _topMidDataPane.AddDev(dev.Value);
             }
 
-            if (_topMidDataPane.PaneInfo != null && _topMidDataPane.PaneInfo.Visibility == UIItemVisibility.True)
+            if (_topMidDataPane.PaneInfo != null && _topMidDataPane.PaneInfo.Visibility == Visibility.Visible)
             {
                 // Control list 0 fills the left outdoor panel and list 1 fills the right one.
                 ResetTopLeftMidDataPane(this._topMidDataPane.TextUIItemControls[0]);
@@ -756,7 +755,7 @@ namespace CentralACDebugger
                 _topMidMainDataPane.AddDev(dev.Value);
             }
 
-            if (this._topMidMainDataPane.PaneInfo.Visibility == UIItemVisibility.True)
+            if (this._topMidMainDataPane.PaneInfo.Visibility == Visibility.Visible)
             {
                 // The master panel is filled and given its header only when the metadata marks it
                 // visible. Otherwise it stays empty after the Clear above.
@@ -1142,7 +1141,7 @@ namespace CentralACDebugger
 
         private DataGridRow GetDataGridRow(DataGrid datagrid, int devAddr)
         {
-            int rowIndex = this._bottomMidDataPane.IduToRowMap[devAddr].Item1;
+            var rowIndex = this._bottomMidDataPane.IduToRowMap[devAddr].Item1;
             DataGridRow rowContainer = null;
             for (int i = 0; i < this.BottomMidDataGrid.Items.Count; i++)
             {
