@@ -36,10 +36,12 @@ namespace CentralACDebugger.Tests
             Assert.Contains(mgr.FactoryCollection.Keys, k => k.IfType == "InterfaceLib.IProtocol" && k.InsType == "ProtDispatcherEx");
             Assert.Contains(mgr.FactoryCollection.Keys, k => k.IfType == "InterfaceLib.IProtocol" && k.InsType == "SerialBus");
 
-            object disp = mgr.GetInstanceByIFAndImpl("InterfaceLib.IProtocol", "ProtDispatcherEx", "NullProtocol");
-            Assert.Equal("NullProtocol.ProtDispatcherEx", disp.GetType().FullName);
-            Assert.IsAssignableFrom<IProtocol>(disp);
-            Assert.Same(disp, mgr.GetInstanceByIFAndImpl("InterfaceLib.IProtocol", "ProtDispatcherEx", "NullProtocol"));
+            // As MWindow.InitNullProtocol asks for it, by the class name ProtocolConfig.xml gives.
+            var config = new ProtocolConfig();
+            ProtocolCfgHelper.Load(Path.Combine(AppContext.BaseDirectory, "ProtocolConfig.xml"), config);
+            var disp = mgr.GetInstanceByIFAndImpl("InterfaceLib.IProtocol", config.GetImplClassName("NullProtocol"), "ProtDispatcherEx") as ProtDispatcherEx;
+            Assert.NotNull(disp);
+            Assert.Same(disp, mgr.GetInstanceByIFAndImpl("InterfaceLib.IProtocol", "ProtDispatcherEx", "ProtDispatcherEx"));
             Assert.Null(mgr.GetInstanceByIFAndImpl("InterfaceLib.IProtocol", "Missing", "x"));
         }
 

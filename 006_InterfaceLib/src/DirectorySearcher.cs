@@ -25,7 +25,7 @@ namespace InterfaceLib
                 // anywhere is matched.
                 if (!dllPath.Contains(mgrSearchName) && dllPath.Contains(".dll"))
                 {
-                    var asm = System.Reflection.Assembly.LoadFile(dllPath);
+                    var asm = System.Reflection.Assembly.LoadFrom(dllPath);
                     // GetTypes throws if any type cannot load, and nothing here catches it, so one
                     // bad plugin stops the whole scan.
                     var typesInAsm = asm.GetTypes();
@@ -54,7 +54,7 @@ namespace InterfaceLib
             {
                 if (dllPath.Contains(mgrSearchName) && dllPath.Contains(".dll"))
                 {
-                    var asm = System.Reflection.Assembly.LoadFile(dllPath);
+                    var asm = System.Reflection.Assembly.LoadFrom(dllPath);
                     var typesInAsm = asm.GetTypes();
                     foreach (var type in typesInAsm)
                     {
@@ -90,7 +90,7 @@ namespace InterfaceLib
             {
                 if (dllPath.Contains(mgrSearchName) && dllPath.Contains(".dll"))
                 {
-                    var asm = System.Reflection.Assembly.LoadFile(dllPath);
+                    var asm = System.Reflection.Assembly.LoadFrom(dllPath);
                     var typesInAsm = asm.GetTypes();
                     foreach (var type in typesInAsm)
                     {
