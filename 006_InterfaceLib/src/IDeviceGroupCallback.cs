@@ -19,12 +19,8 @@ namespace InterfaceLib
         // Categories the CAN protocol plugin (CANLib) tells apart.
         ODU,
         IDU,
-        System,
         ODU_CTL,
         IDU_CTL_BROADCAST,
-        IDUODU,
-        DevGroupCatCAN1,
-        DCAT_RoomCtlr,
         // Unit series of the P7E protocol (P7EProtHelper: 7E01 ... 7E04).
         P7E01,
         P7E02,

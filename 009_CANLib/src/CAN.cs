@@ -19,10 +19,10 @@ namespace CANLib
         public static readonly byte FillCmdByteMask = 0x06;
 
         /// <summary>
-        /// Key the debug page is registered under; DebugPageContents.GetPageContent drops the
-        /// "_version" part of a device key such as CAN_8049_1 (the ODU) to find it.
+        /// Key the debug page is registered under: the protocol's Type_Id. DebugPageContents.GetPageContent
+        /// drops the "_version" part of a protocol id such as CAN_*_10 to find it.
         /// </summary>
-        public const string DebugPageContentKey = "CAN_8049";
+        public const string DebugPageContentKey = "CAN_*";
 
         /// <summary>
         /// One reader per function code for the whole session, so the readers that keep state

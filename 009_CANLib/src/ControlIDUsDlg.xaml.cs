@@ -434,7 +434,7 @@ namespace CANLib
             {
                 foreach (var cur in _deviceTreeData)
                 {
-                    if (cur.Value.DeviceGroupCat == DevGroupCat.DCAT_RoomCtlr) //Single out the DCAT_RoomCtlr type.
+                    if (cur.Value.DeviceGroupCat == DevGroupCat.ODU) //Single out the DCAT_RoomCtlr type.
                     {
                         var ckBox = new CheckBox();
                         ckBox.Width = 118;

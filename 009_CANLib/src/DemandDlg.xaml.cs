@@ -123,7 +123,7 @@ namespace CANLib
             {
                 foreach (var item in _deviceTreeData)
                 {
-                    if (item.Value.DeviceGroupCat == DevGroupCat.IDUODU)
+                    if (item.Value.DeviceGroupCat == DevGroupCat.ODU)
                     {
                         CheckBox checkBox = new CheckBox();
                         checkBox.Width = 110;

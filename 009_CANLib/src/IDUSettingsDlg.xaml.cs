@@ -141,7 +141,7 @@ namespace CANLib
             {
                 foreach (var item in _deviceTreeData)
                 {
-                    if (item.Value.DeviceGroupCat == DevGroupCat.System)
+                    if (item.Value.DeviceGroupCat == DevGroupCat.ODU)
                     {
                         CheckBox cb = new CheckBox();
                         cb.Width = 110;

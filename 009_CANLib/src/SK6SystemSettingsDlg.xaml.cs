@@ -111,7 +111,7 @@ namespace CANLib
             {
                 foreach (KeyValuePair<int, UIDeviceGroup> kvPair in this._deviceTreeData)
                 {
-                    if (kvPair.Value.DeviceGroupCat == DevGroupCat.DevGroupCatCAN1)
+                    if (kvPair.Value.DeviceGroupCat == DevGroupCat.ODU)
                     {
                         CheckBox cbox = new CheckBox();
                         cbox.Width = 110;

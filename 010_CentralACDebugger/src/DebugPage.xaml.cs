@@ -19,13 +19,13 @@ namespace CentralACDebugger
         }
 
         /// <summary>
-        /// The content is found by the group's UI key (e.g. CAN_8049_3), without its version.
+        /// The content is found by the id of the group's protocol (e.g. CAN_*_10), without its
+        /// version.
         /// </summary>
         public void ResetUI()
         {
             UIDeviceGroup group = App.DbgContext.CurrentDeviceGroup;
-            string uiKey = group != null ? App.DbgContext.GetDevUIMetaKey(group.Addr) : null;
-            DebugContent.Content = uiKey != null ? DebugPageContents.GetPageContent(uiKey) : null;
+            DebugContent.Content = group != null ? DebugPageContents.GetPageContent(group.ProtMeta.GetId()) : null;
         }
 
         public void UpdateDevValues<T>(int devAddr, ushort beginIndex, T val, DateTime sampleTime) where T : IConvertible

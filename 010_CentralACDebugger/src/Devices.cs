@@ -84,7 +84,7 @@ namespace CentralACDebugger
                     };
                     switch (dev.DevMeta.DeviceGroupCat)
                     {
-                        case DevGroupCat.System:
+                        case DevGroupCat.ODU:
                             // Node 127 is shown as system 1 instead of 128; every other node shows
                             // as index plus one, so node 0 is "System:1" and node 127 also ends up
                             // as "System:1".
