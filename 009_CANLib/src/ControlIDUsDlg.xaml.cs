@@ -425,7 +425,7 @@ namespace CANLib
 
 
         /// <summary>
-        /// Lists only systems of the room-controller category. The Tag holds the int group key,
+        /// Lists only the systems (groups made by an ODU). The Tag holds the int group key,
         /// which SysCheckBox_Click casts back.
         /// </summary>
         private void InitSystemsPanel()
@@ -434,7 +434,7 @@ namespace CANLib
             {
                 foreach (var cur in _deviceTreeData)
                 {
-                    if (cur.Value.DeviceGroupCat == DevGroupCat.ODU) //Single out the DCAT_RoomCtlr type.
+                    if (cur.Value.DeviceGroupCat == DevGroupCat.ODU) //Single out the systems (ODU groups).
                     {
                         var ckBox = new CheckBox();
                         ckBox.Width = 118;
