@@ -44,7 +44,7 @@ namespace CentralACDebugger
 			// The line is fixed at 8 data bits, no parity and one stop bit. Only the port name and
 			// baud rate come from the settings.
 			_serialPort = new Buses.SerialBus( _commSetting.SelComPortNO, _commSetting.SelComPortBaud, _parity, _dataBits, _stopBits, null, this);
-            _serialPort.SetIBinaryDataRecord(MWindow.SavDataHelper);
+            _serialPort.SetIBinaryDataRecord(MWindow.SavDataHelper ?? P7EMWindow.SavDataHelper);
             _serialPort.Closed += SerialPort_Closed;
 
             _serialPort.NextReceiver = null;

@@ -102,6 +102,7 @@ namespace CentralACDebugger
             IsConnecting = false;
             App.DbgContext.IsMonitoring = MonitorStatus.ConnectUI;
 
+            ComsCb.ItemsSource = new SerialList().GetSerials();
             SetSelComPortNO();
         }
 

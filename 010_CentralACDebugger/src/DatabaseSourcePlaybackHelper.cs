@@ -58,12 +58,6 @@ namespace CentralACDebugger
             "SELECT COUNT(*) AS Cnt,MAX(TableITY) AS MaxITY,MIN(TableITY) AS MinITY FROM ZJoinTable";
         protected string _joinTabelBeginPosRecord =
             "SELECT TOP 1 Id,SampleTime FROM ZJoinTable WHERE TableITY >= @tableITY ORDER BY [SampleTime]";
-        protected string _selectErrorColSql =
-            @"SELECT Name,ColIndex FROM ZTableColsInfo WHERE ParamIndex IN ({0}) AND (Name IN ('{1}', '{2}', 'HWPs', 'IDUs', 'NewFANs', 'WTs'))";
-        protected string _selectColNameSql =
-            @"SELECT TOP 1 * FROM {0}";
-        protected string _selectErrorTimesSql =
-            @"SELECT ITY,Sampletime FROM {0} WHERE [{1}] IN (True) ORDER By ITY";
         private struct PlaybackCountInfo
         {
             public int Count {get;set;}
@@ -95,7 +89,6 @@ namespace CentralACDebugger
             _databaseFilePath = databaseFilePath;
             _interval = interval;
             string[] pathElems = _databaseFilePath.Split('\\');
-            string dbExtension = Path.GetExtension(pathElems.Last());
             string[] eles = pathElems.Last().Split('_');
             try
             {
@@ -109,8 +102,6 @@ namespace CentralACDebugger
             catch(Exception expt)
             {
             }
-            
-            string cnnstring = _databaseFilePath;
         }
 
         private struct JoinBgnRecord {

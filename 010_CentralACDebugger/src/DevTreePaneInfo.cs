@@ -75,13 +75,15 @@ namespace CentralACDebugger
             }
         }
 		/// <summary>
-		/// Also tells the main window to drop the raw group; this needs
-		/// Application.Current.MainWindow to be an MWindow.
+		/// Also tells the main window (MWindow or P7EMWindow) to drop the raw group.
 		/// </summary>
 		public static void RemoveDevGroup(int groupNO)
 		{
 			_devTreeData.Remove(groupNO);
-			(Application.Current.MainWindow as MWindow).RemoveRawDeviceGroup(groupNO);
+			if (Application.Current.MainWindow is MWindow)
+				(Application.Current.MainWindow as MWindow).RemoveRawDeviceGroup(groupNO);
+			else
+				(Application.Current.MainWindow as P7EMWindow).RemoveRawDeviceGroup(groupNO);
 		}
 
         public static void UpdateIdleDevWithSameProjNO(int groupAddr,int projNO)

@@ -118,8 +118,9 @@ namespace CentralACDebugger
                     // TryAdd keeps the first device seen at an internal index; a later device with
                     // the same index is ignored here, though the UI copy is still overwritten.
                     _ipDevices[nodeIndex].DeviceSet.TryAdd(internalIndex, dev);
-                    // New device info is recorded only when the monitoring state is None.
-                    if (App.DbgContext.IsMonitoring == MonitorStatus.None)
+                    // New device info is recorded while live (not replaying), so replayed devices
+                    // are not recorded again.
+                    if (App.DbgContext.IsMonitoring != MonitorStatus.Replay)
                     {
                         DatabaseAidTableHelper.AddDevInfo(new NewDeviceInfo()
                                                                  {
@@ -127,7 +128,7 @@ namespace CentralACDebugger
                                                                      IpAddress = dev.DevInfo.IpAddress,
                                                                      MainProtVer = Convert.ToInt32(dev.DevMeta.TemplateProtocol.Version),
                                                                      DeviceVer = Convert.ToInt32(dev.DevMeta.DevVersion),
-                                                                     DeviceId = (int)dev.GetDoubleValue(4100),
+                                                                     DeviceId = dev.DevInfo.Id,
                                                                      ProjectNO = (int)dev.GetDoubleValue(4112)
                                                                  });
                     }
@@ -223,7 +224,7 @@ namespace CentralACDebugger
                 //如果采集到当前设备组的回复，则自动选择
                 if (App.DbgContext.CurrentDeviceGroupKey != -1 &&
                         System.Windows.Application.Current.MainWindow != null &&
-                            (System.Windows.Application.Current.MainWindow as MWindow).DevTree.ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
+                            (System.Windows.Application.Current.MainWindow as MWindow)?.DevTree.ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
                     {
                         // Selection is only attempted once the tree has generated its item
                         // containers; before that no TreeViewItem exists to select.
@@ -247,7 +248,10 @@ namespace CentralACDebugger
                 // window's list.
                 if(App.DbgContext.CurrentDeviceGroup != null && App.DbgContext.CurrentDeviceGroup.Addr == nodeIndex && System.Windows.Application.Current.MainWindow != null)
                 {
-                   (System.Windows.Application.Current.MainWindow as MWindow).AddDev(dev);
+                   if (System.Windows.Application.Current.MainWindow is MWindow)
+                       (System.Windows.Application.Current.MainWindow as MWindow).AddDev(dev);
+                   else
+                       (System.Windows.Application.Current.MainWindow as P7EMWindow).AddDev(dev);
                 }
             
             }

@@ -70,6 +70,7 @@ namespace CentralACDebugger
             IsConnecting = false;
             App.DbgContext.IsMonitoring = MonitorStatus.ConnectUI;
 
+            this.ComsCb.ItemsSource = new SerialList().GetSerials();
             this.SetSelComPortNO();
         }
 
@@ -88,9 +89,8 @@ namespace CentralACDebugger
             P7EConnectionPage p7e = sender as P7EConnectionPage;
 
             AppConfig.CommunicationSettings.SelComPortNO = p7e.ComsCb.Text;
-            // The baud rate is always the first entry of BaudAProList; the user cannot choose it
-            // here.
-            AppConfig.CommunicationSettings.SelComPortBaud = AppConfig.CommunicationSettings.BaudAProList[0].Baud;
+            // The baud rate is the saved one (selComBaud); the user cannot choose it here, and
+            // BaudAProList is filled by the CAN connection page only.
             ((P7EMWindow)Application.Current.MainWindow).SetSerialBus();
             // The cached frame tables are cleared before monitoring starts so data from an earlier
             // session is not reused.

@@ -506,7 +506,7 @@ namespace CentralACDebugger
         }
         private void CurveSampleTimer_Tick(object sender, EventArgs e)
         {
-            if (App.DbgContext.IsMonitoring != MonitorStatus.None)
+            if (App.DbgContext.IsMonitoring != MonitorStatus.Monitor)
             {
                 return;
             }
@@ -1263,7 +1263,7 @@ namespace CentralACDebugger
         }
         private static void CanExeStopMonitorCmd(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (e.Source is Control && App.DbgContext.IsMonitoring == MonitorStatus.None)
+            if (e.Source is Control && App.DbgContext.IsMonitoring == MonitorStatus.Monitor)
             {
                 e.CanExecute = true;
                 return;

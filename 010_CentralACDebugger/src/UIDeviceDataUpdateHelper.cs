@@ -16,7 +16,10 @@ namespace CentralACDebugger
             // Updates are dropped when there is no main window or no current device group.
             if (Application.Current.MainWindow != null && App.DbgContext.CurrentDeviceGroup != null)
             {
-                ((Application.Current.MainWindow as MWindow)).UpdateDevValuesWithName<T>(dispName, devAddr, beginIndex, vals, sampleTime);
+                if (Application.Current.MainWindow is MWindow)
+                    ((Application.Current.MainWindow as MWindow)).UpdateDevValuesWithName<T>(dispName, devAddr, beginIndex, vals, sampleTime);
+                else
+                    ((Application.Current.MainWindow as P7EMWindow)).UpdateDevValuesWithName<T>(dispName, devAddr, beginIndex, vals, sampleTime);
             }
         }
 
