@@ -42,6 +42,8 @@ namespace CentralACDebugger
             string _msg = AppResourcesDic.TryFindResource("CapturingScreenInfo");
 
             ScreenDisplay dlg = new ScreenDisplay(_screensDir, filename);
+            dlg.Title = _title;
+            dlg.textBlock1.Text = _msg;
             dlg.Owner = Application.Current.MainWindow;
             dlg.ShowDialog();
         }

@@ -2288,7 +2288,7 @@ namespace CentralACDebugger
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(filePath);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filePath) { UseShellExecute = true });
                 }
                 catch (Exception)
                 {

@@ -1393,7 +1393,7 @@ namespace CentralACDebugger
             // The help file opens only if it exists. Launch errors are swallowed.
             if (File.Exists(filePathChs))
             {
-                try { Process.Start(filePathChs); }
+                try { Process.Start(new ProcessStartInfo(filePathChs) { UseShellExecute = true }); }
                 catch (Exception) { }
             }
         }
