@@ -80,5 +80,23 @@ namespace CentralACDebugger.Tests
             Assert.Equal("CAN", DevIdMgr.GetDevCatagory(0x7E01));
             Assert.Equal(string.Empty, DevIdMgr.GetDevCatagory(0x7E02));
         }
+
+        /// <summary>Each language the splash offers has its strings file beside the program, with every
+        /// key of the English one (AppResourcesDic loads through AppConfig, which needs WPF: read as XML).</summary>
+        [Fact]
+        public void EachOfferedLanguageHoldsEveryEnglishKey()
+        {
+            string dir = Path.Combine(AppContext.BaseDirectory, "culture");
+            Func<string, HashSet<string>> keys = f => new HashSet<string>(
+                System.Linq.Enumerable.Select(System.Xml.Linq.XElement.Load(Path.Combine(dir, f)).Descendants("string"),
+                    e => e.Attribute("Key").Value + (e.Value.Length == 0 ? " (empty)" : "")));
+            var english = keys("engstrings.xml");
+            foreach (var lang in new[] { "chs", "rus", "esp", "trk", "gem", "ita", "fre", "prt", "cht" })
+            {
+                var missing = new HashSet<string>(english);
+                missing.ExceptWith(keys(lang + "strings.xml"));
+                Assert.True(missing.Count == 0, lang + ": " + string.Join(", ", missing));
+            }
+        }
     }
 }
