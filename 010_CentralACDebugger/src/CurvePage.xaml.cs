@@ -131,7 +131,7 @@ namespace CentralACDebugger
                                                                                   ( byte )( ( layerMeta.Foreground >> 8 ) & 0xff ),
                                                                                   ( byte )( ( layerMeta.Foreground ) & 0xff ) ),
                                                      HasBackground = layerMeta.HasBackgound,
-                                                     HasGridline = layerMeta.HasBackgound,
+                                                     HasGridline = layerMeta.HasGridline,
                                                      OriginYOffsetBase = layerMeta.OriginYOffsetBase,
                                                      Filters = layerMeta.Filters
                                                  } );
