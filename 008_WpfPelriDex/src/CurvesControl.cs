@@ -23,6 +23,7 @@ namespace WpfPelriDex
         protected Canvas _curveCanvas;
         protected Button _curveConfigBtn;
         private CurvesPanelHostX _curvesPanelHost;
+        private XPlaneInfo _xPlaneInfo;
         private Slider _curveXSlider;
         private StackPanel _buttonPanel;
         public static RoutedCommand CurveSelCmd = new RoutedCommand();
@@ -221,6 +222,8 @@ namespace WpfPelriDex
             // The panel host is created after the template parts are found because it reads them
             // through this control.
             _curvesPanelHost = new CurvesPanelHostX(this);
+            if (_xPlaneInfo != null)
+                _curvesPanelHost.XAxisPlaneInfo = _xPlaneInfo;
             _curvesPanelHost.SetDrawingScreen(_isDrawingScreen);
 
             _curveCanvas.Children.Add(_curvesPanelHost);
@@ -848,6 +851,8 @@ namespace WpfPelriDex
 
         public void ResetXPlaneInfo(XPlaneInfo xplaneInfo)
         {
+            // Kept for a host made later, in OnApplyTemplate.
+            _xPlaneInfo = xplaneInfo;
             if (_curvesPanelHost != null)
                 _curvesPanelHost.XAxisPlaneInfo = xplaneInfo;
         }
