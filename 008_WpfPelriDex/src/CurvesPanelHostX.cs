@@ -231,7 +231,13 @@ namespace WpfPelriDex
             }
 
             int last = buffer.Forward(fitCount - 1);
-            return (last - buffer.CurrentPos + CurvesBuffer.Size) % CurvesBuffer.Size + 1;
+            int drawnCount = (last - buffer.CurrentPos + CurvesBuffer.Size) % CurvesBuffer.Size + 1;
+            // Once the drawn samples reach the right edge, the view follows new samples.
+            if (drawnCount == fitCount)
+            {
+                _owner.SetScrolling(true);
+            }
+            return drawnCount;
         }
 
         private void DrawXPlane(DrawingContext dc, Point origin, CurvesBuffer buffer, int drawnCount)
