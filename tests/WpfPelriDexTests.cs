@@ -42,6 +42,20 @@ namespace CentralACDebugger.Tests
             return b;
         }
 
+        /// <summary>Once the host finds the view full it sets IsScrolling: from then on the view's
+        /// first sample moves with each new one, so the live view follows.</summary>
+        [Fact]
+        public void ScrollingBufferFollowsNewSamples()
+        {
+            var b = Filled(3);
+            b.IsScrolling = true;
+            b.AddSample(new List<Tuple<int, double>> { Tuple.Create(Key, 3.0) }, T0.AddSeconds(3));
+            b.AddSample(new List<Tuple<int, double>> { Tuple.Create(Key, 4.0) }, T0.AddSeconds(4));
+            Assert.Equal((4, 2), (b.Head, b.CurrentPos));
+            b.ClearDrawingInfo();
+            Assert.False(b.IsScrolling);
+        }
+
         [Fact]
         public void AddSampleKeepsEachValueAndTimeAtItsRingSlot()
         {
