@@ -94,6 +94,13 @@ namespace P7ELib
             this.VerticallySwingBtn.ItemsSource = this.options[4].Values;
             this.findoptions(5652, 5);
             this.HorizontallySwingBtn.ItemsSource = this.options[5].Values;
+            // Each box starts on "--" (key -1), so a field left alone keeps its template value.
+            this.PowerBtn.SelectedIndex = 0;
+            this.RunningModeBtn.SelectedIndex = 0;
+            this.FanSpeedBtn.SelectedIndex = 0;
+            this.TemperatureSettingBtn.SelectedIndex = 0;
+            this.VerticallySwingBtn.SelectedIndex = 0;
+            this.HorizontallySwingBtn.SelectedIndex = 0;
         }
 
         //发送
