@@ -261,9 +261,10 @@ namespace CANLib
                     }
                     else
                     {
+                        // A byte of a bit type holds eight positions, as BitParam counts them.
                         reader.ReadByte();
                         len = 1;
-                        ++paramIndex;
+                        paramIndex += CANFrameHelper.BitsDT.Contains((byte)dataType) ? 8 : 1;
                     }
                     readSampleDataLength += len;
                 }
