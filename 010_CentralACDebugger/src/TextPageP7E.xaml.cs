@@ -254,10 +254,10 @@ namespace CentralACDebugger
             this._leftMidDataPane.UpdatePane(uiMeta.LeftMidDataPaneInfo);
             if (App.DbgContext.CurrentDeviceGroup == null)
                 return;
-            // Only devices at addresses 3 and 4 are added during a reset.
+            // Only the device at address 2 (the wired controller, as AddDev routes it) belongs here.
             foreach (var d in App.DbgContext.CurrentDeviceGroup.Devices)
             {
-                if (d.Value.DevInfo.IpAddress != 3 && d.Value.DevInfo.IpAddress != 4)
+                if (d.Value.DevInfo.IpAddress != 2)
                     continue;
                 this._leftMidDataPane.AddDev(d.Value);
             }
