@@ -82,7 +82,8 @@ namespace CentralACDebugger.Tests
         }
 
         /// <summary>Each language the splash offers has its strings file beside the program, with every
-        /// key of the English one (AppResourcesDic loads through AppConfig, which needs WPF: read as XML).</summary>
+        /// key of the English one (AppResourcesDic loads through AppConfig, which needs WPF: read as XML),
+        /// and unit names holding the words the views sort units by (the curve dialog's headers exactly).</summary>
         [Fact]
         public void EachOfferedLanguageHoldsEveryEnglishKey()
         {
@@ -91,11 +92,19 @@ namespace CentralACDebugger.Tests
                 System.Linq.Enumerable.Select(System.Xml.Linq.XElement.Load(Path.Combine(dir, f)).Descendants("string"),
                     e => e.Attribute("Key").Value + (e.Value.Length == 0 ? " (empty)" : "")));
             var english = keys("engstrings.xml");
-            foreach (var lang in new[] { "chs", "rus", "esp", "trk", "gem", "ita", "fre", "prt", "cht" })
+            foreach (var lang in new[] { "eng", "chs", "rus", "esp", "trk", "gem", "ita", "fre", "prt", "cht" })
             {
                 var missing = new HashSet<string>(english);
                 missing.ExceptWith(keys(lang + "strings.xml"));
                 Assert.True(missing.Count == 0, lang + ": " + string.Join(", ", missing));
+
+                var names = new Dictionary<string, string>();
+                foreach (var e in System.Xml.Linq.XElement.Load(Path.Combine(dir, lang + "strings.xml")).Descendants("string"))
+                    names[e.Attribute("Key").Value] = e.Value;
+                Assert.True(names["ODU"].Contains("ODU") || names["ODU"].Contains("外机"), lang + ": ODU " + names["ODU"]);
+                Assert.Contains(names["IDU"], new[] { "IDU", "内机" });
+                Assert.Contains(names["WaterTank"], new[] { "Water tank", "水箱" });
+                Assert.Contains(names["HydroBox"], new[] { "Hydro box", "发生器" });
             }
         }
     }

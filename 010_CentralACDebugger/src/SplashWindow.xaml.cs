@@ -49,10 +49,9 @@ namespace CentralACDebugger
 
             if (AppConfig.IsNoCard)
             {
-                // Removes the item at index 8, so later items shift down by one. Index 9 then no
-                // longer exists, and the selections and switch below assume the full ten-item
-                // order.
-                this.langCBox.Items.RemoveAt(8);
+                // Removes 简体中文 (index 9), the last item, so the selections and switch below
+                // keep the full ten-item order.
+                this.langCBox.Items.RemoveAt(9);
                 this.image1.Visibility = Visibility.Collapsed;
             }
 
