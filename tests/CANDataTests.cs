@@ -76,6 +76,18 @@ namespace CentralACDebugger.Tests
             Assert.True(dev.GetBoolValue(8020) && dev.GetBoolValue(8025));
             Assert.Equal(new double[] { 6, 1, 1, 3, 12, 5 }, new ushort[] { 8528, 8538, 8546, 10320, 10321, 10324 }.Select(dev.GetDoubleValue));
 
+            // What the settings dialogs read: a project number conflict (IDUProjectNODataPeeker, 7702),
+            // the master indoor unit (SetMasterIDUCmd, 7937), the fan static pressure (IDUSettingsCmd,
+            // 0x2110) and the fault records' error codes (DemandCmd, 12880..12888).
+            Read(meta, dev, 0x1E, 0x10, 0x40);
+            Read(meta, dev, 0x1F, 0x00, 0x02);
+            Read(meta, dev, 0x21, 0x10, 3);
+            Assert.True(dev.GetBoolValue(7702) && dev.GetBoolValue(7937));
+            Assert.Equal("Static pressure 3", dev.GetParamDispValue(0x2110));
+            // UInt16Param.DeCode names App (WPF): the error codes' entry is checked by its codec.
+            Assert.All(new ushort[] { 12880, 12882, 12884, 12886, 12888 }, i =>
+                Assert.Equal("UInt16Param", meta.GetIRawDataCodec((byte)(i >> 8), (byte)i).GetType().Name));
+
             // The SampleData of steps 3 to 8 and 10 (DebugStepController.Initialize): the info list's
             // name, and for a bit the text the fault list shows.
             int[] sampleData = { 10320, 10321, 7845, 7877, 7909, 7597, 7792, 7794, 7798, 7784, 7785, 7802, 7803, 7797, 7796,
