@@ -42,11 +42,21 @@ namespace CentralACDebugger.Tests
             return b;
         }
 
-        /// <summary>Once the host finds the view full it sets IsScrolling: from then on the view's
-        /// first sample moves with each new one, so the live view follows.</summary>
+        /// <summary>Once the host finds the view full up to the newest sample (its last drawn sample,
+        /// Forward(fit - 1), is Head) it sets IsScrolling: from then on the view's first sample moves
+        /// with each new one, so the live view follows. A loaded history longer than the plot starts
+        /// at 0, short of Head, and stays put.</summary>
         [Fact]
         public void ScrollingBufferFollowsNewSamples()
         {
+            var h = Filled(5);
+            h.CurrentPos = 0;
+            Assert.NotEqual(h.Head, h.Forward(2));
+            h.AddSample(new List<Tuple<int, double>> { Tuple.Create(Key, 5.0) }, T0.AddSeconds(5));
+            Assert.Equal((0, 3), (h.CurrentPos, h.Forward(3)));
+            h.CurrentPos = 3;
+            Assert.Equal(h.Head, h.Forward(2));
+
             var b = Filled(3);
             b.IsScrolling = true;
             b.AddSample(new List<Tuple<int, double>> { Tuple.Create(Key, 3.0) }, T0.AddSeconds(3));

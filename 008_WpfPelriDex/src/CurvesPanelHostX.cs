@@ -232,8 +232,9 @@ namespace WpfPelriDex
 
             int last = buffer.Forward(fitCount - 1);
             int drawnCount = (last - buffer.CurrentPos + CurvesBuffer.Size) % CurvesBuffer.Size + 1;
-            // Once the drawn samples reach the right edge, the view follows new samples.
-            if (drawnCount == fitCount)
+            // Once the drawn samples reach the right edge and it shows the newest, the view follows
+            // new samples.
+            if (drawnCount == fitCount && last == buffer.Head)
             {
                 _owner.SetScrolling(true);
             }

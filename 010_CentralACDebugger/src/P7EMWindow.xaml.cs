@@ -568,6 +568,14 @@ namespace CentralACDebugger
                     }
                 }
             }
+            // As in CAN mode: idle units of the shown group are blanked, but not during replay.
+            foreach (var dev in toRemoveDevs)
+            {
+                if (App.DbgContext.IsMonitoring != MonitorStatus.Replay && dev.Value == App.DbgContext.CurrentDeviceGroup)
+                {
+                    SetDisconnectedDevUIContent(dev.Key);
+                }
+            }
         }
         /// <summary>
         /// 断线后
