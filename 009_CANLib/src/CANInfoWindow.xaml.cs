@@ -43,7 +43,14 @@ namespace CANLib
 
         private void YesBtn_Click(object sender, RoutedEventArgs e)
         {
-            this.DialogResult = true;
+            if (!this._isModeless)
+            {
+                this.DialogResult = true;
+            }
+            else
+            {
+                this.Close();
+            }
         }
     }
 }
