@@ -135,7 +135,12 @@ namespace InterfaceLib
             try
             {
                 byte[] tmp = new byte[EncryptedBytes.Length + 32];
-                int len = cryptoStream.Read(tmp, 0, EncryptedBytes.Length + 32);
+                int len = 0;
+                int n;
+                while ((n = cryptoStream.Read(tmp, len, tmp.Length - len)) > 0)
+                {
+                    len += n;
+                }
                 byte[] ret = new byte[len];
                 Array.Copy(tmp, 0, ret, 0, len);
                 return Encoding.UTF8.GetString(ret);
