@@ -6,7 +6,7 @@ namespace InterfaceLib
     public class AppAidDebugInfoHelper
     {
         static string _exeFilePath = Directory.GetCurrentDirectory() + "\\log\\aid.txt";
-        static  StreamWriter ws = new StreamWriter(new FileStream(_exeFilePath, FileMode.Create));
+        static  StreamWriter ws = new StreamWriter(new FileStream(_exeFilePath, FileMode.Create)) { AutoFlush = true };
         public static void WriteLine(string info)
         {
             try
