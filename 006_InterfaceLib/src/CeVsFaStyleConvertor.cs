@@ -51,7 +51,7 @@ namespace InterfaceLib
         {
             if (_iConvertInfo.HasUIConverted())
             {
-                return (int)((convertedData - 32) * 5.0 / 9.0);
+                return (int)Math.Round((convertedData - 32) * 5.0 / 9.0, MidpointRounding.AwayFromZero);
             }
             else
             {
