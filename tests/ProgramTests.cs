@@ -68,6 +68,7 @@ namespace CentralACDebugger.Tests
             Assert.Equal((497.59, 45.86, -100.0), (conv.Foward(0), conv.Foward(-56), conv.Foward(-57)));
             info.SetRefrigerantType(RefrigerantType.R410A);
             Assert.Equal((804.0, 36.0, -100.0), (conv.Foward(0), conv.Foward(-70), conv.Foward(72)));
+            Assert.Equal((558.0, 577.0, 597.0, 779.0), (conv.Foward(-11), conv.Foward(-10), conv.Foward(-9), conv.Foward(-1)));
             info.SetUIConverted(true);
             Assert.Equal((3216.0, "inWG"), (conv.Foward(0), conv.GetUnit()));
         }

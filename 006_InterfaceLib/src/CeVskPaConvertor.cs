@@ -230,7 +230,7 @@ namespace InterfaceLib
             _r410ATempPresTable[57] = 520;
             _r410ATempPresTable[58] = 538;
             _r410ATempPresTable[59] = 558;
-            _r410ATempPresTable[60] = 557;
+            _r410ATempPresTable[60] = 577;
             _r410ATempPresTable[61] = 597;
             _r410ATempPresTable[62] = 618;
             _r410ATempPresTable[63] = 639;
@@ -239,7 +239,7 @@ namespace InterfaceLib
             _r410ATempPresTable[66] = 707;
             _r410ATempPresTable[67] = 730;
             _r410ATempPresTable[68] = 754;
-            _r410ATempPresTable[69] = 799;
+            _r410ATempPresTable[69] = 779;
             _r410ATempPresTable[70] = 804;
             _r410ATempPresTable[71] = 830;
             _r410ATempPresTable[72] = 857;
