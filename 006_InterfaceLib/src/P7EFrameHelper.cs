@@ -46,7 +46,7 @@ namespace InterfaceLib
                         {
                             if (templist.Count > 1)
                             {
-                                if (i > bytebuf.Length - 1 - 8)
+                                if (i > bytebuf.Length - 1 - 11)
                                 {
                                     break;
                                 }
