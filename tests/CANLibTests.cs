@@ -75,7 +75,8 @@ namespace CentralACDebugger.Tests
     {
         static readonly CanHost Host = new CanHost();
 
-        /// <summary>CAN with its receive pass run in the calling thread instead of a thread-pool item.</summary>
+        /// <summary>CAN with its receive pass run in the calling thread instead of a thread-pool item;
+        /// chunks queued together are taken in one pass.</summary>
         sealed class SyncCan : CAN
         {
             public SyncCan()
@@ -85,9 +86,10 @@ namespace CentralACDebugger.Tests
                 SetIBinaryDataRecord(Host);
             }
 
-            public void Receive(byte[] chunk)
+            public void Receive(params byte[][] chunks)
             {
-                _dispInfo.RecvQueue.Enqueue(chunk);
+                foreach (byte[] chunk in chunks)
+                    _dispInfo.RecvQueue.Enqueue(chunk);
                 TryReadFrame(_dispInfo);
             }
         }
@@ -128,6 +130,11 @@ namespace CentralACDebugger.Tests
             Assert.True(IsWholeCanFrame(frame));
             can.Receive(frame);
 
+            Assert.Equal("2024-05-06 07:08:09 Mon.", clock);
+
+            // A frame that arrived in four chunks before the pass ran is read whole in that pass.
+            clock = null;
+            can.Receive(frame[..3], frame[3..6], frame[6..9], frame[9..]);
             Assert.Equal("2024-05-06 07:08:09 Mon.", clock);
         }
 

@@ -30,18 +30,29 @@ namespace InterfaceLib
             DispInfo dispInfo = stateInfo as DispInfo;
             if (dispInfo.ProtocolID != _protIdNone)
             {
-                TryReadFrame(dispInfo);
-                dispInfo.IsContinuing = true;
+                while (true)
+                {
+                    TryReadFrame(dispInfo);
+                    lock (dispInfo)
+                    {
+                        if (dispInfo.RecvQueue.IsEmpty)
+                        {
+                            dispInfo.IsContinuing = true;
+                            return;
+                        }
+                    }
+                }
             }
         }
 
         /// <summary>
-        /// The loop bound re-reads Count while dequeuing, so roughly half the queued chunks move
-        /// per pass; the rest stay queued for a later pass.
+        /// The loop bound is read once before dequeuing, so every chunk queued at that point moves
+        /// in this pass.
         /// </summary>
         protected virtual void TryReadFrame(DispInfo dispInfo)
         {
-            for (int i = 0; i < dispInfo.RecvQueue.Count; i++)
+            int count = dispInfo.RecvQueue.Count;
+            for (int i = 0; i < count; i++)
             {
                 byte[] tmpBuf;
                 if (dispInfo.RecvQueue.TryDequeue(out tmpBuf))
@@ -104,10 +115,13 @@ namespace InterfaceLib
             if (IsProcessing(data))
             {
                 _dispInfo.RecvQueue.Enqueue(data);
-                if (_dispInfo.IsContinuing)
+                lock (_dispInfo)
                 {
-                    _dispInfo.IsContinuing = false;
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallback), _dispInfo);
+                    if (_dispInfo.IsContinuing)
+                    {
+                        _dispInfo.IsContinuing = false;
+                        ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallback), _dispInfo);
+                    }
                 }
             }
         }
