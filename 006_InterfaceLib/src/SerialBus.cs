@@ -138,7 +138,12 @@ namespace InterfaceLib
                 }
                 catch (System.IO.IOException imex)
                 {
-                    continue;
+                    if (_isContinuing)
+                    {
+                        _isContinuing = false;
+                        info._iNotify.NotifyChanged();
+                    }
+                    break;
 
                 }
                 catch (Exception ex)
