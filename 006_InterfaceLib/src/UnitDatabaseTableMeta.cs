@@ -228,8 +228,9 @@ namespace InterfaceLib
         }
 
         /// <summary>
-        /// Fills the parameters of cmd by position, following the order of ColumnMetas. Any failure
-        /// is only traced, so a row may be inserted with values left over from the previous device.
+        /// Fills the parameters of cmd by position, following the order of ColumnMetas. A column that
+        /// cannot be read is stored as null; any other failure is only traced, so a row may be
+        /// inserted with values left over from the previous device.
         /// </summary>
         protected void  FillRecord(OleDbCommand cmd, Device dev, DateTime samplingTime, int identity)
         {
@@ -270,13 +271,15 @@ namespace InterfaceLib
                         {
                             cmd.Parameters[paramsIndex].Value =(float) dev.GetParamFloatValue((ushort)colsEnumerator.Current.ParamIndex);
                         }
-                        // The index only moves forward after a value is written, so a failing
-                        // column shifts every later value one parameter to the left.
+                        // The index moves forward after every column, and a column whose read
+                        // fails is stored as null so later values keep their positions.
                         paramsIndex++;
                     }
                     catch (Exception ex)
                     {
                         Trace.WriteLine(ex.Message);
+                        cmd.Parameters[paramsIndex].Value = DBNull.Value;
+                        paramsIndex++;
                     }
                 }
             }
