@@ -28,7 +28,7 @@ namespace CentralACDebugger.Tests
             Set("_items", new double[CurvesBuffer.CurveCount, CurvesBuffer.Size]);
             Set("_sampleTime", new DateTime[CurvesBuffer.Size]);
             Set("_curvesMap", new Dictionary<int, int>());
-            Set("_usableSet", new HashSet<int>(Enumerable.Range(0, 40)));
+            Set("_usableSet", new HashSet<int>(Enumerable.Range(0, CurvesBuffer.CurveCount)));
             Set("_idleCurveSet", new Dictionary<int, IdleIndexInfo>());
             return b;
         }

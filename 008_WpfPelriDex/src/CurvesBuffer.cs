@@ -76,7 +76,7 @@ namespace WpfPelriDex
         /// 这些索引都没有被使用，可以重新分配。
         /// 这些索引在重新分配时不需要调零，因为它们还在缓冲区边界之内。
         /// </summary>
-        HashSet<int> _usableSet = new HashSet<int>(){0,1,2,3,4,5,6,7,8,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29,30,31,32,33,34,35,36,37,38,39};
+        HashSet<int> _usableSet = new HashSet<int>(Enumerable.Range(0, _curveCount));
 
         public CurvesBuffer()
         {
@@ -267,7 +267,7 @@ namespace WpfPelriDex
             if (_usableSet.Count != 0)
             {
                 // The HashSet gives no order, so which free slot comes back is not fixed. The set
-                // holds indices up to 39, but _items has only CurveCount rows, 20 by default.
+                // holds one index for each row of _items.
                 usableIndex = _usableSet.First();
                 _usableSet.Remove(usableIndex);
             }
@@ -414,10 +414,8 @@ namespace WpfPelriDex
             foreach (KeyValuePair<int, IdleIndexInfo> pair in _idleCurveSet.ToList())
             {
                 DateTime now = DateTime.Now;
-                // Seconds is only the seconds part of the elapsed time, not the total. An entry
-                // idle for exactly one whole minute has Seconds equal to 0 and stays in the idle
-                // set until a later tick.
-                if (now.Subtract(pair.Value.AddedTime).Seconds > 0)
+                // An entry is released once its total idle time reaches the timer interval.
+                if (now.Subtract(pair.Value.AddedTime) >= _idleSetTimer.Interval)
                 {
                     MoveToUsableSet(pair.Key);
                 }
