@@ -607,6 +607,12 @@ namespace WpfPelriDex
                 {
                     _curveCanvas.Children.Remove(_scrollAreas[i]);
                 }
+                _scrollAreas.Clear();
+            }
+
+            foreach (var layer in _layerMap.Values)
+            {
+                layer.YShiftFocusArea = null;
             }
 
             if (_registeredBrushs.Count > 0)
@@ -615,13 +621,13 @@ namespace WpfPelriDex
                 {
                     this.UnregisterName(_registeredBrushs[i]);
                 }
+                _registeredBrushs.Clear();
             }
         }
 
         /// <summary>
         /// Builds a 50 pixel wide hover strip over each layer's Y axis for vertical shifting.
-        /// Layers that already have a strip are skipped, so repeated calls only add strips for new
-        /// layers.
+        /// Existing strips are cleared first, so each call rebuilds the strips for all layers.
         /// </summary>
         private void InitScrollAreas()
         {
@@ -653,6 +659,7 @@ namespace WpfPelriDex
 
 
                 _curveCanvas.Children.Add(myRect);
+                _scrollAreas.Add(myRect);
 
 
                 myRect.MouseEnter += myRect_MouseEnter;
@@ -672,6 +679,7 @@ namespace WpfPelriDex
                 try
                 {
                     this.RegisterName(myAnimatedBrushIndy, rectBrush);
+                    _registeredBrushs.Add(myAnimatedBrushIndy);
                 }
                 catch (Exception ae)
                 {
