@@ -59,6 +59,7 @@ namespace CANLib
             // ShowDialog blocks until the dialog closes; settings are sent from the click handler
             // while it is still open.
             _queryAndSettingDlg.ShowDialog();
+            _queryAndSettingDlg = null;
 
         }
 
@@ -91,6 +92,7 @@ namespace CANLib
             {
                 Trace.WriteLine(ex.Message);
             }
+            _queryAndSettingDlg = null;
 
 
         }
