@@ -93,8 +93,7 @@ namespace CANLib
                     
                     // Steps 5 and 6 list values from devices at addresses 8 to 11, step 7 from
                     // devices at addresses 32 to 111; every other step lists only the master unit.
-                    // Absent devices are skipped in the loops, but the default branch passes the
-                    // master device on without a null check.
+                    // Absent devices are skipped in the loops and in the default branch.
                     switch (cmdDebugStep.StepIndex)
                     {
                         case 5:
@@ -131,7 +130,10 @@ namespace CANLib
                             break; 
                         default:
                             Device masterDev = CAN.DevCmdCallback.GetDeviceGroupCallback().GetDevice(_masterUnitAddr);
-                            SetInfoListContent(masterDev, cmdDebugStep);
+                            if (masterDev != null)
+                            {
+                                SetInfoListContent(masterDev, cmdDebugStep);
+                            }
                             break;
                     }
                     // Remembering the step lets a second click on the same step's button close the
@@ -167,10 +169,12 @@ namespace CANLib
                 desc.Append(":");
                 desc.Append(masterDev.GetParamDispValue((ushort)inf.Index));
                 inf.LasDesc = desc.ToString();
-                // The dictionary is keyed by parameter index, so in steps 5 to 7 two devices that
-                // sample the same index would add a duplicate key on the second device; only one
-                // entry per index can be held.
-                _debugInfoItems.Add(inf.Index, inf);
+                // The dictionary is keyed by parameter index, so in steps 5 to 7 only the first
+                // device that samples an index is listed; only one entry per index can be held.
+                if (!_debugInfoItems.ContainsKey(inf.Index))
+                {
+                    _debugInfoItems.Add(inf.Index, inf);
+                }
             }
 
             // ItemsSource is set to null first so the ListBox rebuilds from the same dictionary
