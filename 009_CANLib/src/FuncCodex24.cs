@@ -116,10 +116,10 @@ namespace CANLib
             UInt16 devAddr = 127;
 
             DateTime dateTime = DateTime.Now;
-            // Minutes between local time and the device time, using the raw hour and minute bytes.
-            int timeTemp = (dateTime.Hour - Convert.ToInt32(ha)) * 60 + dateTime.Minute - Convert.ToInt32(ga);
+            // Minutes between local time and the device time, using the decoded hour and minute bytes.
+            int timeTemp = (dateTime.Hour - (((ha & 0x30) >> 4) * 10 + (ha & 0x0f))) * 60 + dateTime.Minute - (((ga & 0x70) >> 4) * 10 + (ga & 0x0f));
             bool inRangeTmp;
-            if (dateTime.Year != Convert.ToInt32(la) || dateTime.Month != Convert.ToInt32(ma) || dateTime.Day != Convert.ToInt32(na) || timeTemp >= 5)
+            if (dateTime.Year != ((ma & 0x80) > 0 ? 1900 : 2000) + ((la & 0xf0) >> 4) * 10 + (la & 0x0f) || dateTime.Month != ((ma & 0x10) >> 4) * 10 + (ma & 0x0f) || dateTime.Day != ((na & 0x30) >> 4) * 10 + (na & 0x0f) || timeTemp >= 5)
             {
                 inRangeTmp = false;
             }
