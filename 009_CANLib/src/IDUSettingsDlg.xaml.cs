@@ -172,6 +172,9 @@ namespace CANLib
                     currentgroupNo = (int)cb.Tag;
                     IDUsPanel.Children.Clear();
                     InitIDUsPanel();
+                    EnableDispIDUTxtBlocksContent(false);
+                    ResetAllCurrTxtBlocksContent();
+                    InitAllButtons(false);
                 }
                 else
                 {
