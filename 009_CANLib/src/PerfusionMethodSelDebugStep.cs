@@ -13,8 +13,8 @@ namespace CANLib
         public PerfusionMethodSelDebugStep(DebugStepUI ui, DebugStepController controller)
             : base(ui, controller)
         {
-            NextBtnContent = CAN.DevCmdCallback.FindResource("Auto");
-            BackBtnContent = CAN.DevCmdCallback.FindResource("ManManipulated");
+            NextBtnContent = CAN.DevCmdCallback.FindResource("ManManipulated");
+            BackBtnContent = CAN.DevCmdCallback.FindResource("Auto");
         }
 
         /// <summary>
