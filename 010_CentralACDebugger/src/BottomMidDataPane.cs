@@ -286,18 +286,25 @@ namespace CentralACDebugger
 					devData.DispName.Contains("内机"))
 				{
 					DataRow rowData = _dataTable.NewRow();
-                    rowData["Ipp"] = devData.DevInfo.IpAddress;
+                    if (_dataTable.Columns.Contains("Ipp"))
+                    {
+                        rowData["Ipp"] = devData.DevInfo.IpAddress;
+                    }
 
 					Dictionary<int, int>.Enumerator itemsEnumerator = PaneInfo.DispItems.GetEnumerator();
-					// Every item must already be in the column map. If a lookup or a cell write
-					// throws, the exception is swallowed and the device is not added at all.
+					// Items without a column-map entry are skipped. If a cell write throws, the
+					// exception is swallowed and the device is not added at all.
 					try
 					{
 						while (itemsEnumerator.MoveNext())
 						{
 						    int itemIndex = itemsEnumerator.Current.Value;
 
-							ColumnInfo ci = _columnMap[itemIndex];
+							ColumnInfo ci;
+							if (!_columnMap.TryGetValue(itemIndex, out ci))
+							{
+								continue;
+							}
 
                             ParamItemMeta paraMeta = ci.Meta;
 							string paraName = ci.Name;
