@@ -360,6 +360,7 @@ namespace CentralACDebugger
                 }
                 if (devMeta.TemplateProtocol == null)
                     devMeta.TemplateProtocol = protMeta;
+                protMeta = devMeta.TemplateProtocol;
             }                       
             if (devRoot.Element("DevIds") != null)
             {
