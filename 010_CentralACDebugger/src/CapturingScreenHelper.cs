@@ -25,13 +25,15 @@ namespace CentralACDebugger
                 System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height);
             Graphics g = Graphics.FromImage(bmp);
             IntPtr h_dest_dc = g.GetHdc();
-            IntPtr windown_dc = NativeMethods.GetWindowDC(NativeMethods.GetForegroundWindow());
+            IntPtr foreground_wnd = NativeMethods.GetForegroundWindow();
+            IntPtr windown_dc = NativeMethods.GetWindowDC(foreground_wnd);
             NativeMethods.BitBlt(h_dest_dc, System.Windows.Forms.Screen.PrimaryScreen.Bounds.X, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Y,
                 System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height, windown_dc, 0, 0, NativeMethods.TernaryRasterOperations.SRCCOPY);
 
             // The device context has to be released before the bitmap is saved, because the
             // Graphics object cannot be used while its HDC is held.
             g.ReleaseHdc(h_dest_dc);
+            NativeMethods.ReleaseDC(foreground_wnd, windown_dc);
 
             // _cnt is passed by ref so the file-name counter carries on across captures.
             string filename = Utils.FindAvailableImgFileName(_screensDir, _prefix, ref _cnt);
