@@ -140,8 +140,8 @@ namespace CentralACDebugger
         private void CanExeConnectCmd(object sender, CanExecuteRoutedEventArgs e)
         {
             // Connect and Disconnect are enabled in turn by IsConnecting, so only one is available
-            // at a time.
-            if (IsConnecting)
+            // at a time. Connect also needs a selected machine.
+            if (IsConnecting || !(this.MachinesCb.SelectedItem is BaudAndProtocol))
             {
                 e.CanExecute = false;
             }
