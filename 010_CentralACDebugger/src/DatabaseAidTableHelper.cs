@@ -83,6 +83,7 @@ namespace CentralACDebugger
             while ( _isContinue )
             {
                 ISave info;
+                List<ISave> retryItems = new List<ISave>( );
                 // The queue is drained fully on each pass, with one connection per item.
                 while ( _devInfoQueue.TryDequeue( out info ) )
                 {
@@ -99,18 +100,23 @@ namespace CentralACDebugger
                             catch ( OleDbException e )
                             {
                                 // This HRESULT is the generic OLE DB failure code. Such items are
-                                // requeued, so they are retried within this same drain loop, and a
-                                // persistent error keeps the loop spinning without the sleep.
+                                // requeued after this drain loop, so they are retried on the next
+                                // pass, after the sleep.
                                 if ( e.ErrorCode == -2147467259 )
                                 {
                                     //将信息再次存入队列待下次存储
-                                    _devInfoQueue.Enqueue( info );
+                                    retryItems.Add( info );
                                 }
 
                                 AppDebugInfoHelper.WriteLine( "DatabaseAidTableHelper:save" + e.Message );
                             }
                         }
                     }
+                }
+
+                foreach ( ISave retryItem in retryItems )
+                {
+                    _devInfoQueue.Enqueue( retryItem );
                 }
 
                 //10秒后继续
