@@ -157,17 +157,24 @@ namespace CentralACDebugger
                 if (devData.DispName.Contains("Water tank") || devData.DispName.Contains("水箱"))
                 {
                     DataRow dr = _dataTable.NewRow();
-                    dr["Ipp"] = devData.DevInfo.IpAddress;
+                    if (_dataTable.Columns.Contains("Ipp"))
+                    {
+                        dr["Ipp"] = devData.DevInfo.IpAddress;
+                    }
                     Dictionary<int, int>.Enumerator enm = PaneInfo.DispItems.GetEnumerator();
 
-                    // Any failure, such as an item missing from the column map, silently discards
+                    // Items missing from the column map are skipped. Any other failure silently discards
                     // the whole row. The device is then not recorded and can be added again later.
                     try
                     {
                         while (enm.MoveNext())
                         {
                             int val = enm.Current.Value;
-                            HWPColumnInfo hci = _columnMap[val];
+                            HWPColumnInfo hci;
+                            if (!_columnMap.TryGetValue(val, out hci) || hci.Meta == null)
+                            {
+                                continue;
+                            }
                             ParamItemMeta pim = hci.Meta;
                             String name = hci.Name;
                             string content = UIUtilHelper.GetParamDispContent(devData, (ushort)val);
