@@ -45,7 +45,14 @@ namespace CentralACDebugger
 
         private void YesBtn_Click(object sender, RoutedEventArgs e)
         {
-            this.DialogResult = true; 
+            if (!_isModeless)
+            {
+                this.DialogResult = true; 
+            }
+            else
+            {
+                this.Close();
+            }
         }
     }
 }
