@@ -695,11 +695,10 @@ namespace CentralACDebugger
 					{
 						foreach (var dev in ipDev.Value.DeviceSet)
 						{
-							// This is break, not continue: copying stops at the first inactive
-							// unit, so active units listed after it in the same group are not
-							// saved in that sample.
+							// Inactive units are skipped, so active units listed after one in
+							// the same group are still saved in that sample.
 							if (!dev.Value.IsActive)
-								break;
+								continue;
 
 							Device temp = new Device(dev.Value);
 							deviceSet.Add(temp);
@@ -2375,7 +2374,7 @@ namespace CentralACDebugger
         public void RemoveIdleDevWithSameProjNO(int groupAddr, int projNO)
         {
             DevTreePaneInfo.UpdateIdleDevWithSameProjNO(groupAddr, projNO);
-            if (App.DbgContext.CurrentDeviceGroup.Addr == groupAddr)
+            if (App.DbgContext.CurrentDeviceGroup != null && App.DbgContext.CurrentDeviceGroup.Addr == groupAddr)
             {
                 this._textPage.RemoveIdleDevWithSameProjNO(projNO);
             }
@@ -2439,7 +2438,7 @@ namespace CentralACDebugger
                     (System.Windows.Application.Current.MainWindow as MWindow).UpdateTimeTxtBlockContent("");
                     var tempStrings = setDlg.databaseFilePath.Text.Split('\\');
                     // The database password is derived from the second underscore-separated part
-                    // of the file name, so a file name without an underscore throws here.
+                    // of the file name, so a file name without an underscore is not replayed.
                     var tempItems = tempStrings.Last().Split('_');
                     String extension = Path.GetExtension(tempStrings.Last());
 
@@ -2454,9 +2453,10 @@ namespace CentralACDebugger
                                                 setDlg.databaseFilePath.Text, Utils.GenerateDbPwd(tempItems[1] + "Jalsato")));
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        throw;
+                        AppDebugInfoHelper.WriteLine("OperatePlayback:" + ex.Message);
+                        return;
                     }
                     
                     App.DbgContext.IsMonitoring = MonitorStatus.Replay;

@@ -1529,13 +1529,13 @@ namespace CentralACDebugger
                     {
                         // The database password is built from the second '_'-separated part of the
                         // chosen file name. For "a_b_c.mdb", segs[1] is "b". A name without '_'
-                        // makes segs[1] throw, and that exception is rethrown to the caller.
+                        // makes segs[1] throw, and that file is then not replayed.
                         App.DbgContext.SetDeviceCurveDataHelperConnectionString(string.Format(App.DbgContext.ConnectionFormatString, psdlg.databaseFilePath.Text, Utils.GenerateDbPwd(segs[1] + "Jalsato")));
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
-                        throw;
+                        AppDebugInfoHelper.WriteLine("OperatePlayback:" + ex.Message);
+                        return;
                     }
                     // Replay is set before unlocking, so UnLockInternalEx sees Replay and does not
                     // re-enable the settings menu in its first check.
