@@ -538,10 +538,10 @@ namespace CentralACDebugger
                         playbackCountInfo.Count = (int)Math.Floor(Convert.ToDouble(reader.GetInt32(0) / AppConfig.CurveDBSampleInterval));
                         if (playbackCountInfo.Count != 0)
                         {
-                            // MaxITY and MinITY are scaled by the same interval, and only when
-                            // there is at least one step.
-                            playbackCountInfo.MaxITY = (int)Math.Floor(Convert.ToDouble(reader.GetInt32(1) / AppConfig.CurveDBSampleInterval));
-                            playbackCountInfo.MinITY = (int)Math.Floor(Convert.ToDouble(reader.GetInt32(2) / AppConfig.CurveDBSampleInterval));
+                            // MaxITY and MinITY keep the stored ITY values unscaled, and are set
+                            // only when there is at least one step.
+                            playbackCountInfo.MaxITY = reader.GetInt32(1);
+                            playbackCountInfo.MinITY = reader.GetInt32(2);
                         }
                     }
                 }
