@@ -764,10 +764,10 @@ namespace CentralACDebugger
                 {
                     UnitDatabaseTableMeta tableMeta = null;
                     string name = tbl.Element("Name").Value;
-                    // The first table name that is already registered stops the whole loop, so
-                    // later tables in the same file are not loaded.
+                    // A table name that is already registered is skipped, and later tables in the
+                    // same file are still loaded.
                     if (UnitDatabaseTableMetas.GetDatabaseTableMeta(name) != null)
-                        return;
+                        continue;
                     IEnumerable<XElement> cols = from XElement col in tbl.Element("Columns").Elements("DataItem") select col;
                     List<ColumnMeta> columns = new List<ColumnMeta>();
                     XElement first = tbl.Element("Columns").Element("Identity");

@@ -337,8 +337,7 @@ namespace CentralACDebugger
                 devMeta.TemplateVersion = templateProtocolNode.Element("Version").Value;
                 templateProtMeta = FindAvailableProtMeta(templateType, templateId, Convert.ToInt32(devMeta.TemplateVersion));
                 // The device load stops only when no template is found and the device has none set
-                // yet. If a template is already set it is kept, but templateProtMeta stays null
-                // for the steps below.
+                // yet. If a template is already set it is kept and used for the steps below.
                 if (templateProtMeta == null &&
                     devMeta.TemplateProtocol == null)
                 {
@@ -350,6 +349,8 @@ namespace CentralACDebugger
                     devMeta.TemplateProtocol = templateProtMeta;
                 }
             }
+
+            templateProtMeta = templateProtMeta ?? devMeta.TemplateProtocol;
 
             //1.   Load Devices
             if (root.Element("DevIds") != null)
@@ -654,11 +655,10 @@ namespace CentralACDebugger
                     UnitDatabaseTableMeta table = null;
                     string name = tableNode.Element("Name").Value;
                     // Table names are global across devices. When a name is already registered,
-                    // the whole method returns, so later tables in this file are not loaded at
-                    // all.
+                    // that table is skipped and the later tables in this file are still loaded.
                     if (UnitDatabaseTableMetas.GetDatabaseTableMeta(name) != null)
                     {
-                        return;
+                        continue;
                     }
                     var columnNodes = from col in tableNode.Element("Columns").Elements("DataItem")
                                       select col;
