@@ -84,6 +84,7 @@ namespace CentralACDebugger
             info.Receiver = this.NextReceiver;
             info.Reader = this._testHelper.GetStreamReader();
             this._testThread.Name = "TestDataHelper:testThread"; 
+            this._testThread.IsBackground = true;
             this._testThread.Start(info);
         }
         
