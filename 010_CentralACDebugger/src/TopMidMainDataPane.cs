@@ -173,6 +173,7 @@ namespace CentralACDebugger
                 _textUIItemControls.Clear();
             if (_textUIItemData.Count != 0)
                 _textUIItemData.Clear();
+            _device = null;
             PaneInfo = paneInfo;
             ProtMeta = ProtocolMetas.GetProtocolMeta(PaneInfo.MetaKey);
             _textUIItemControls = GetTextUIItemControls();
