@@ -26,6 +26,7 @@ namespace CentralACDebugger.Tests
         [InlineData("CFloatParam16Base10", "0517", 23.5)]
         [InlineData("CFloatParamBase256", "4017", 23.25)]
         [InlineData("UInt32Param", "40420F00", 1000000.0)]
+        [InlineData("UBytes6Param", "010200000000", 513.0)]
         public void CodecsTurnRawBytesIntoValues(string codec, string hex, double expected)
         {
             byte[] raw = Convert.FromHexString(hex);

@@ -62,10 +62,10 @@ namespace CentralACDebugger
             byte[] temp = new byte[8];
             try
             {
-                // The 6 bytes fill the low end of a zeroed 8-byte buffer, which is then read as a
-                // double in machine byte order.
+                // The 6 bytes fill the low end of a zeroed 8-byte buffer, which is then read as an
+                // unsigned integer in machine byte order.
                 Buffer.BlockCopy(dest, 0, temp, 0, 6);
-                double value = BitConverter.ToDouble(temp, 0);
+                double value = (double)BitConverter.ToUInt64(temp, 0);
                 byte[] bytes = BitConverter.GetBytes(value);
                 dev.AddDoubleValue(this._itemMeta.DTNO, (byte)pos, value, sampleTime);
             }
