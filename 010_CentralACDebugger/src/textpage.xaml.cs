@@ -859,7 +859,7 @@ namespace CentralACDebugger
 
             if (App.DbgContext.CurrentDeviceGroup != null)
             {
-                if (App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6034_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6037_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6064_1")
+                if (App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6034_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6037_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_609F_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6064_1")
                 {
                     this.wti.Height = GridLength.Auto;
                     this.wtdp.Visibility = System.Windows.Visibility.Collapsed;
@@ -927,7 +927,7 @@ namespace CentralACDebugger
 
             if (App.DbgContext.CurrentDeviceGroup != null)
             {
-                if (App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6034_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6037_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6064_1")
+                if (App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6034_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6037_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_609F_1" && App.DbgContext.CurrentDeviceGroup.DevType != "CAN_6064_1")
                 {
                     this.hwpi.Height = GridLength.Auto;
                     this.BottomCompart2.Visibility = System.Windows.Visibility.Collapsed;
