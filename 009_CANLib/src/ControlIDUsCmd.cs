@@ -94,18 +94,18 @@ namespace CANLib
                     // The ushort cast keeps only the low 16 bits of the sum. A result of 0x8000 or
                     // more, which happens when Addr is 0x80 or higher, comes out as a negative int
                     // after the shift.
-                    int num2 = (int)(((ushort)(((item.Value.Addr << 8) + item.Key.DevInfo.IpAddress))) << 0x10);
-                    this.ParamIndexsNeed.Add(num2 + _powerOnSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _modeSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _tempSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _HumiditySettingPos);
+                    int unitIndexBase = (int)(((ushort)(((item.Value.Addr << 8) + item.Key.DevInfo.IpAddress))) << 0x10);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _powerOnSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _modeSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _tempSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _HumiditySettingPos);
 
-                    this.ParamIndexsNeed.Add(num2 + _vertSwingSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _horiSwingSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _fanSpeedSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _vertSwingSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _horiSwingSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _fanSpeedSettingPos);
 
-                    this.ParamIndexsNeed.Add(num2 + _electHeaterSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _dryAuxiliaryHeaterSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _electHeaterSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _dryAuxiliaryHeaterSettingPos);
                 }
                 this._deCmdCallback.SetActiveCmd(this);
             }
@@ -125,10 +125,10 @@ namespace CANLib
                 {
                     // Uses the same key packing as SetActiveCmd, so all three methods address
                     // devices the same way.
-                    int num2 = (int)(((ushort)(((item.Value.Addr << 8) + item.Key.DevInfo.IpAddress))) << 0x10);
-                    this.ParamIndexsNeed.Add(num2 + _waterTankPowerSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _lifeHotWaterModeSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _quickHotWaterSettingPos);
+                    int unitIndexBase = (int)(((ushort)(((item.Value.Addr << 8) + item.Key.DevInfo.IpAddress))) << 0x10);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _waterTankPowerSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _lifeHotWaterModeSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _quickHotWaterSettingPos);
                 }
                 this._deCmdCallback.SetActiveWTCmd(this);
             }
@@ -148,16 +148,16 @@ namespace CANLib
                 {
                     // This polls the water-tank positions plus the heating, power, AC water
                     // temperature and mode positions, eight indexes per device.
-                    int num2 = (int)(((ushort)(((item.Value.Addr << 8) + item.Key.DevInfo.IpAddress))) << 0x10);
-                    this.ParamIndexsNeed.Add(num2 + _waterTankPowerSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _lifeHotWaterModeSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _quickHotWaterSettingPos);
+                    int unitIndexBase = (int)(((ushort)(((item.Value.Addr << 8) + item.Key.DevInfo.IpAddress))) << 0x10);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _waterTankPowerSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _lifeHotWaterModeSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _quickHotWaterSettingPos);
 
-                    this.ParamIndexsNeed.Add(num2 + _floorHeaterPowerSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _floorHeaterWaterTempSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _powerOnSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _ACWaterTempSettingPos);
-                    this.ParamIndexsNeed.Add(num2 + _modeSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _floorHeaterPowerSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _floorHeaterWaterTempSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _powerOnSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _ACWaterTempSettingPos);
+                    this.ParamIndexsNeed.Add(unitIndexBase + _modeSettingPos);
                 }
                 this._deCmdCallback.SetActiveHWPCmd(this);
             }

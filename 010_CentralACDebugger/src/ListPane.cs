@@ -73,8 +73,7 @@ namespace CentralACDebugger
                             // and 4633 covers 4621..4633.
                             for (int num = 0; num < 13; num++)
                             {
-                                int i1 = num;
-                                var valIndex = Convert.ToUInt16(itemIndex + i1 - 12);
+                                var valIndex = Convert.ToUInt16(itemIndex + num - 12);
                                 var val = Convert.ToByte(Convert.ToInt32(DispDevice.GetParamDispValue(valIndex)));
                                 // Only ASCII digits and letters are kept; any other byte becomes
                                 // '_' (95). A value outside 0..255 makes Convert.ToByte throw,
@@ -82,12 +81,12 @@ namespace CentralACDebugger
                                 if ((val > 47 && val < 58) || (val > 64 && val < 91) || (val > 96 && val < 123))
                                 {
                                  
-                                    tmp[i1] =( val);
+                                    tmp[num] =( val);
                                     
                                 }
                                 else
                                 {
-                                    tmp[i1] =( 95);
+                                    tmp[num] =( 95);
                                 }
 
                                 
@@ -105,16 +104,15 @@ namespace CentralACDebugger
                             var tmp = new byte[13];
                             for (int num = 0; num < 13; num++)
                             {
-                                int num1 = num;
-                                var valIndex = Convert.ToUInt16(itemIndex + num1 - 12);
+                                var valIndex = Convert.ToUInt16(itemIndex + num - 12);
                                 var val = Convert.ToByte(Convert.ToInt32(DispDevice.GetParamDispValue(valIndex)));
                                  if ((val > 47 && val < 58) || (val > 64 && val < 91) || (val > 96 && val < 123))
                                 {
-                                    tmp[num1] = val;
+                                    tmp[num] = val;
                                 }
                                 else
                                 {
-                                    tmp[num1] = (95);
+                                    tmp[num] = (95);
                                 }
 
                             }

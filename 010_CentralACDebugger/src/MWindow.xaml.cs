@@ -200,9 +200,9 @@ namespace CentralACDebugger
         protected void DisplayDatabaseSaveWarningDlg()
         {
             string caption = FindResource("Warning");
-            string text2 = FindResource("DatabaseSaveWarningInfo");
+            string warningText = FindResource("DatabaseSaveWarningInfo");
 
-            InfoWindow warningWin = new InfoWindow(caption, text2, true, true);
+            InfoWindow warningWin = new InfoWindow(caption, warningText, true, true);
             warningWin.Owner = System.Windows.Application.Current.MainWindow;
             warningWin.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             warningWin.ShowInTaskbar = false;
@@ -2010,8 +2010,8 @@ namespace CentralACDebugger
             if (_isShowingSerialPortOpenErrDlg == false)
             {
                 String caption = AppResourcesDic.TryFindResource("Warning");
-                String text2 = AppResourcesDic.TryFindResource("SerialPortOpenError");
-                InfoWindow warningWin = new InfoWindow(caption, text2, true, false);
+                String warningText = AppResourcesDic.TryFindResource("SerialPortOpenError");
+                InfoWindow warningWin = new InfoWindow(caption, warningText, true, false);
                 warningWin.Owner = System.Windows.Application.Current.MainWindow;
                 warningWin.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                 warningWin.ShowInTaskbar = false;

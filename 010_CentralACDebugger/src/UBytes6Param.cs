@@ -66,7 +66,6 @@ namespace CentralACDebugger
                 // unsigned integer in machine byte order.
                 Buffer.BlockCopy(dest, 0, temp, 0, 6);
                 double value = (double)BitConverter.ToUInt64(temp, 0);
-                byte[] bytes = BitConverter.GetBytes(value);
                 dev.AddDoubleValue(this._itemMeta.DTNO, (byte)pos, value, sampleTime);
             }
             catch (ArgumentException ex)

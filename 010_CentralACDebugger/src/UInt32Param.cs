@@ -58,13 +58,13 @@ namespace CentralACDebugger
         {
             if (this.XConverter != null)
             {
-                double num = (double)reader.ReadUInt32();
-                dev.AddDoubleValue(this._itemMeta.DTNO, (byte)pos, this.XConverter.Justify(num, false), sampleTime);
+                double value = (double)reader.ReadUInt32();
+                dev.AddDoubleValue(this._itemMeta.DTNO, (byte)pos, this.XConverter.Justify(value, false), sampleTime);
             }
             else
             {
-                double num2 = (double)reader.ReadUInt32();
-                dev.AddDoubleValue(this._itemMeta.DTNO, (byte)pos, num2, sampleTime);
+                double value = (double)reader.ReadUInt32();
+                dev.AddDoubleValue(this._itemMeta.DTNO, (byte)pos, value, sampleTime);
             }
             pos += 4;
             return 4;
