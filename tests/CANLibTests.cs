@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using CANLib;
 using InterfaceLib;
@@ -186,6 +187,16 @@ namespace CentralACDebugger.Tests
 
             Assert.Equal(expected, grp.Out.Select(f => Convert.ToHexString(f[..^2])));
             Assert.All(grp.Out, f => Assert.True(IsWholeCanFrame(f)));
+        }
+
+        /// <summary>The 66 (protocol change) frame's reader takes its IP byte and two address bytes.</summary>
+        [Fact]
+        public void ProtocolChangeFrameIsReadWhole()
+        {
+            var worker = (IWorker)Activator.CreateInstance(typeof(CAN).Assembly.GetType("CANLib.FuncCodex66"), true);
+            var reader = new BinaryReader(new MemoryStream(new byte[] { 0x21, 0x01, 0x02 }));
+            Assert.True(worker.Read(reader, 3, null, null));
+            Assert.Equal(3, reader.BaseStream.Position);
         }
 
         [Fact]

@@ -12,10 +12,9 @@ namespace CANLib
         private byte[] _sourceMAC;
 
         /// <summary>
-        /// This signature does not override ReadInternal, so Read uses the base and consumes
-        /// nothing.
+        /// Reads an IP byte and 2 address bytes. The values go only to fields.
         /// </summary>
-        public virtual bool ReadInternal(BinaryReader reader, int dataCount, IDevices iDevs)
+        protected override bool ReadInternal(BinaryReader reader, int dataCount, IDevices iDevs, IDevDataUpdated iDevDataUpdated)
         {
             _sourceIp = reader.ReadByte();
             _sourceMAC = reader.ReadBytes(2);
