@@ -30,7 +30,11 @@ namespace CentralACDebugger.Tests
         [Fact]
         public void CommObjectMgrRegistersEachFoldersProtocolsAndCreatesTheDispatcher()
         {
-            var mgr = new CommObjectMgr { PluginDir = LayOutPlugins() };
+            string root = LayOutPlugins();
+            // A companion config file and a native library beside the plugins are passed over.
+            File.WriteAllText(Path.Combine(root, "protocol", "NullProtocol.dll.config"), "<configuration />");
+            File.WriteAllBytes(Path.Combine(root, "protocol", "native.dll"), new byte[] { 0x4D, 0x5A, 0, 0 });
+            var mgr = new CommObjectMgr { PluginDir = root };
             mgr.Initialize();
 
             Assert.Contains(mgr.FactoryCollection.Keys, k => k.IfType == "InterfaceLib.IProtocol" && k.InsType == "ProtDispatcherEx");

@@ -21,11 +21,19 @@ namespace InterfaceLib
         {
             foreach (string dllPath in Directory.GetFiles(dirName))
             {
-                // A plain substring test, so any path containing ".dll" or the manager name
-                // anywhere is matched.
-                if (!dllPath.Contains(mgrSearchName) && dllPath.Contains(".dll"))
+                // The manager name is a plain substring test; the file must end in ".dll", and
+                // one that is no assembly (a native library) is passed over.
+                if (!dllPath.Contains(mgrSearchName) && dllPath.EndsWith(".dll"))
                 {
-                    var asm = System.Reflection.Assembly.LoadFrom(dllPath);
+                    Assembly asm;
+                    try
+                    {
+                        asm = System.Reflection.Assembly.LoadFrom(dllPath);
+                    }
+                    catch (BadImageFormatException)
+                    {
+                        continue;
+                    }
                     // GetTypes throws if any type cannot load, and nothing here catches it, so one
                     // bad plugin stops the whole scan.
                     var typesInAsm = asm.GetTypes();
@@ -52,7 +60,7 @@ namespace InterfaceLib
         {
             foreach (string dllPath in Directory.GetFiles(dirName))
             {
-                if (dllPath.Contains(mgrSearchName) && dllPath.Contains(".dll"))
+                if (dllPath.Contains(mgrSearchName) && dllPath.EndsWith(".dll"))
                 {
                     var asm = System.Reflection.Assembly.LoadFrom(dllPath);
                     var typesInAsm = asm.GetTypes();
@@ -88,7 +96,7 @@ namespace InterfaceLib
         {
             foreach (string dllPath in Directory.GetFiles(dirName))
             {
-                if (dllPath.Contains(mgrSearchName) && dllPath.Contains(".dll"))
+                if (dllPath.Contains(mgrSearchName) && dllPath.EndsWith(".dll"))
                 {
                     var asm = System.Reflection.Assembly.LoadFrom(dllPath);
                     var typesInAsm = asm.GetTypes();
