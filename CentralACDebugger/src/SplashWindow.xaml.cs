@@ -166,10 +166,18 @@ namespace CentralACDebugger
             if (paramsInfo.IsClosing != true)
             {
                 AppDebugInfoHelper.WriteLine("begin CreateDatabase");
-                CreateDatabase(paramsInfo.DispTextBlock);
-                AppDebugInfoHelper.WriteLine("CreateDatabase successful");
-                // Set DialogResult only on the OK path. Cancel already set it to false.
-                Application.Current.Dispatcher.Invoke(new Action<SplashWindow>(SetDialgoResult), paramsInfo.ParentWindow);
+                try
+                {
+                    CreateDatabase(paramsInfo.DispTextBlock);
+                    AppDebugInfoHelper.WriteLine("CreateDatabase successful");
+                    // Set DialogResult only on the OK path. Cancel already set it to false.
+                    Application.Current.Dispatcher.Invoke(new Action<SplashWindow>(SetDialgoResult), paramsInfo.ParentWindow);
+                }
+                catch (Exception ex)
+                {
+                    // The window then closes with no result, so the program ends.
+                    Application.Current.Dispatcher.Invoke(new Action(() => MessageBox.Show(paramsInfo.ParentWindow, "CreateDatabase Fail:" + ex.Message)));
+                }
             }
             // ends of Create Database
 
@@ -202,7 +210,7 @@ namespace CentralACDebugger
         }
 
         /// <summary>
-        /// Exceptions are logged and rethrown on the init thread, where nothing catches them.
+        /// Exceptions are logged and rethrown to the init thread, which shows them and closes the window.
         /// </summary>
         private static void CreateDatabase(TextBlock dispTB)
         {
